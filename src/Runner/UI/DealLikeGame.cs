@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace Runner.UI
+{
+	/// <summary>
+	/// Shop item with no behaviour beyond ShopItemBase.
+	/// </summary>
+	public class DealLikeGame : ShopItemBase
+	{
+
+	}
+}

@@ -1,0 +1,54 @@
+namespace Runner.UI
+{
+    /// <summary>
+    /// High-jump upgrade; its level is the saved HighJumpBoostProgress.
+    /// </summary>
+    public class HighJumpItem : UpgradeItemBase
+    {
+        public override void buyItem()
+        {
+            if (isItemMaxLevel())
+            {
+                return;
+            }
+
+            // The level is raised and saved before base.buyItem so the refreshed bar and price
+            // show the next level.
+            DataManager.playerState.HighJumpBoostProgress++;
+            DbHelper.SaveNow(PlayerPrefKeys.highJumpBoostProgress, DataManager.playerState.HighJumpBoostProgress, DbHelper.Tables.PlayerSettings);
+
+            base.buyItem();
+        }
+
+        protected override void updateProgressBar(bool afterPurchase = false)
+        {
+            base.updateProgressBar();
+
+            labelDuration.text = BonusDuration().ToString();
+
+            progressBar.SetProgress(DataManager.playerState.HighJumpBoostProgress, afterPurchase);
+        }
+
+        public override bool isItemMaxLevel()
+        {
+            // Equality test: a level already above the max would not count as maxed.
+            if (DataManager.playerState.HighJumpBoostProgress == DataManager.playerState.boostUpgradeMaxCount)
+            {
+                return true;
+            }
+
+            return false;
+        }
+
+        public override int CurrentItemLevel()
+        {
+            return DataManager.playerState.HighJumpBoostProgress;
+        }
+
+        public override int BonusDuration()
+        {
+            // Duration grows linearly: the base duration plus level times boostTimePerStep.
+            return PlayerPrefDefs.bonusBaseTimeDuration + CurrentItemLevel() * DataManager.playerState.boostTimePerStep;
+        }
+    }
+}

@@ -1,0 +1,53 @@
+namespace Runner.UI
+{
+    /// <summary>
+    /// Multi-boost upgrade; its level is the saved MultiBoostProgress.
+    /// </summary>
+    public class MultyBoostItem : UpgradeItemBase
+    {
+        public override void buyItem()
+        {
+            if (isItemMaxLevel())
+            {
+                return;
+            }
+
+            // The level is raised and saved before base.buyItem so the refreshed bar and price
+            // show the next level.
+            DataManager.playerState.MultiBoostProgress++;
+            DbHelper.SaveNow(PlayerPrefKeys.multiBoostProgress, DataManager.playerState.MultiBoostProgress, DbHelper.Tables.PlayerSettings);
+            base.buyItem();
+        }
+
+        protected override void updateProgressBar(bool afterPurchase = false)
+        {
+            base.updateProgressBar();
+
+            labelDuration.text = BonusDuration().ToString();
+
+            progressBar.SetProgress(DataManager.playerState.MultiBoostProgress, afterPurchase);
+        }
+
+        public override bool isItemMaxLevel()
+        {
+            // Equality test: a level already above the max would not count as maxed.
+            if (DataManager.playerState.MultiBoostProgress == DataManager.playerState.boostUpgradeMaxCount)
+            {
+                return true;
+            }
+
+            return false;
+        }
+
+        public override int CurrentItemLevel()
+        {
+            return DataManager.playerState.MultiBoostProgress;
+        }
+
+        public override int BonusDuration()
+        {
+            // Duration grows linearly: the base duration plus level times boostTimePerStep.
+            return PlayerPrefDefs.bonusBaseTimeDuration + CurrentItemLevel() * DataManager.playerState.boostTimePerStep;
+        }
+    }
+}
