@@ -8,7 +8,7 @@ using Runner.Missions;
 using Runner.Missions.DailyMission;
 using Runner.CollectedObjects;
 using Runner.UI;
-using Stats;
+using static Stats;
 
 /// <summary>
 /// Places one collectable (bonus, daily-mission rune or prize coins) per activation and answers

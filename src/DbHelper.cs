@@ -18,6 +18,7 @@ using Runner;
 using Runner.Missions;
 using Runner.PersonController;
 using Runner.Social.CalvevelFacebook;
+using DailyMission = Assets.Sources.Managers.Models.DailyMission;
 
 
 public class DbHelper : MonoBehaviour
@@ -991,7 +992,7 @@ public class DbHelper : MonoBehaviour
     /// <summary>
     /// This only queues the write. Nothing reaches the database until SaveInDb is called.
     /// </summary>
-    public static void SetGameAndPlayerSettings(string key, object value, Tables table)
+    public static void SetGameAndPlayerSettings(string key, object value, Tables table = Tables.PlayerSettings)
     {
         _bigBigQuery.Add(Tuple.Create(table.ToString(), key, Convert.ToString(value)));
     }
@@ -1032,7 +1033,7 @@ public class DbHelper : MonoBehaviour
     /// This is an upsert on Key. The table name comes from the enum, and only key and value are
     /// bound.
     /// </summary>
-    public static void SaveNow(string key, object value, Tables table)
+    public static void SaveNow(string key, object value, Tables table = Tables.PlayerSettings)
     {
         if (dbcon.State != ConnectionState.Open)
         {
@@ -1057,7 +1058,7 @@ public class DbHelper : MonoBehaviour
     /// This returns an empty string when the key is missing or the query fails. Bonuses,
     /// DailyMission, Price and Reward have no case here and also return an empty string.
     /// </summary>
-    public static string GetGameAndPlayerSettings(string key, Tables table)
+    public static string GetGameAndPlayerSettings(string key, Tables table = Tables.PlayerSettings)
     {
         string result = string.Empty;
 

@@ -1,5 +1,5 @@
 using UnityEngine;
-using Stats;
+using static Stats;
 using System.Collections.Generic;
 using Runner.GameWorld;
 using Runner.UI;

@@ -1,9 +1,7 @@
 using System.Collections.Generic;
-using Assets.Scripts.Common.Managers;
 using Assets.Sources.Managers;
 using UnityEngine;
 using Runner.UI;
-using Enums;
 using Runner.Music;
 
 

@@ -3,7 +3,8 @@ using UnityEngine;
 using Runner.UI;
 using Runner.PersonController;
 
-using Assets.Scripts.Common.Managers;
+public delegate void EventHandler();
+
 
     /// <summary>
     ///     Handles delegate and event system for game states.

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Runner.BG;
 using Runner.CollectedObjects;
 using Random = UnityEngine.Random;
 

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System;
 using Runner.Missions;
 using Runner.InAppPurchase;
-using Runner.PowerUps;
 using System.Linq;
 
 /// <summary>
@@ -804,7 +803,7 @@ public class PlayerState {
     {
         bool result = false;
 
-        if (UserWish.Type == WhatUserWant.TypeOfWish.Coins)
+        if (UserWish.Type == Bonus.TypeOfCurrency.COINS)
         {
             // Coin wishes are checked against the saved total, not against coins from the current
             // run.

@@ -23,7 +23,7 @@ public class SaleInShop : MonoBehaviour
     private void InitSale()
     {
         SaleManager.Share.UpdateActiveSale();
-        var sale = Runner.Settings.activeSale.Sale;
+        var sale = Settings.activeSale.Sale;
         // DiscountPercentage is shown as stored, e.g. "20" becomes "-20%".
         DiscontLabel.text = "-" + sale.DiscountPercentage.ToString() + "%";
         var t = (sale.EndTime - DateTime.Now).TotalHours;
@@ -52,7 +52,7 @@ public class SaleInShop : MonoBehaviour
     {
         while (true)
         {
-            var temp = Runner.Settings.activeSale.Sale.EndTime - System.DateTime.Now;
+            var temp = Settings.activeSale.Sale.EndTime - System.DateTime.Now;
             TimeLabel.text = temp > System.TimeSpan.Zero
                              ? string.Format("{0}:{1}:{2}",
                                              temp.Hours,

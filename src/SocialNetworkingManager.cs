@@ -6,7 +6,7 @@ using System.Linq;
 using Assets.Sources.Managers;
 using Runner.Missions;
 using Runner.UI;
-using Stats;
+using static Stats;
 using Runner.Social.CalvevelFacebook;
 using Ucss;
 using Prime31;

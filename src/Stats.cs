@@ -1,4 +1,3 @@
-using Analytics;
 using Runner;
 using Runner.Missions;
 using Runner.PersonController;
@@ -78,7 +77,9 @@ public class Stats : MonoBehaviour
         Buy_Bike_Upgrade,
         Take_MultiBoost,// взять банку с коцой
         Activate_MultiBoost,// активация банки с коктейлем
-        Buy_Booster //купил бустер
+        Buy_Booster, //купил бустер
+        MissionCompleted,
+        IncLvlMultiplay
 
     }
     public interface IStats

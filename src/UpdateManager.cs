@@ -5,7 +5,7 @@ using System.Xml;
 using System.Xml.Serialization;
 using UnityEngine;
 using System.Collections;
-using HelpScripts;
+using static HelpScripts;
 using System.Collections.Generic;
 using Assets.Sources.Managers;
 using Assets.Sources.Managers.Models;
@@ -360,7 +360,7 @@ public class UpdateManager : MonoBehaviour
 
 		// Dependent systems reload from the freshly written tables; this must stay after all
 		// writes.
-		PersonController.PlayerModelController.UpdateModelWithPlaying();
+		Runner.PersonController.PlayerModelController.UpdateModelWithPlaying();
 		DailySettings.LoadSettings ();
 		DailyMissionManager.sharedInstance.Init ();
 		MissionManager.sharedInstance.ReloadMissions();

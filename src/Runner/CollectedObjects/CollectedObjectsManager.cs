@@ -4,16 +4,10 @@ using Runner.UI;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Runner.Utils;
 using Runner.Missions;
 using Runner.Music;
-using Runner.Analytics;
 using Runner.GameWorld.ObjectPool;
-using Runner.Player;
 using Runner.PersonController;
-using Runner.Location;
-using Runner.ControllAndScreenAdaptation;
-using Runner.Popups;
 
 namespace Runner.CollectedObjects
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Runner.Data;
 
 namespace Runner.Missions
 {

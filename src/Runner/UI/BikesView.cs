@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using Runner.InAppPurchase;
 using Runner.Missions;
 using Runner.Music;
-using Stats;
+using static Stats;
 
 namespace Runner.UI
 {

@@ -1,8 +1,7 @@
 using System.Security.Policy;
 using UnityEngine;
 using Runner.PersonController;
-using Runner.Enums;
-using Stats;
+using static Stats;
 using Runner.UI;
 using Runner.Missions;
 using Runner.Music;

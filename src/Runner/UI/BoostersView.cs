@@ -1,8 +1,7 @@
 using UnityEngine;
 using System.Security.Policy;
 using Runner.PersonController;
-using Runner.Enums;
-using Stats;
+using static Stats;
 using Runner.UI;
 using Runner.Missions;
 using Runner.Music;

@@ -4,12 +4,10 @@ using System;
 using System.Security.Policy;
 using System.Linq;
 using Runner.PersonController;
-using Runner.Enums;
-using Stats;
+using static Stats;
 using Runner.UI;
 using Runner.Missions;
 using Runner.Music;
-using Runner.Game;
 using Runner.InAppPurchase;
 
 namespace Runner.UI {

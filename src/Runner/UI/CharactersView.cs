@@ -4,12 +4,10 @@ using System;
 using System.Linq;
 using System.Security.Policy;
 using Runner.PersonController;
-using Runner.Enums;
-using Stats;
+using static Stats;
 using Runner.UI;
 using Runner.Missions;
 using Runner.InAppPurchase;
-using AssemblyCSharp;
 
 
 namespace Runner.UI {

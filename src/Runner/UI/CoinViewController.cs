@@ -1,10 +1,9 @@
 using System.Collections.Generic;
 using System.ComponentModel;
-using WeldeNia;
 using Runner;
 using Runner.InAppPurchase;
 using Runner.Music;
-using Stats;
+using static Stats;
 using UnityEngine;
 
 namespace Runner.UI

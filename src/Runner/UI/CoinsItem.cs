@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using WeldeNia;
 using Runner.InAppPurchase;
 using UnityEngine;
 

@@ -1,8 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
-using WeldeNia;
 using Runner.Missions;
-using Stats;
+using static Stats;
 using Runner.Missions.DailyMission;
 
 namespace Runner.UI

@@ -5,7 +5,7 @@ namespace Runner.UI
     using UnityEngine;
     using Music;
     using InAppPurchase;
-    using Stats;
+    using static Stats;
 using Social.CalvevelFacebook;
 
     /// <summary>

@@ -5,7 +5,7 @@ using Runner.Social.CalvevelFacebook;
 using System.Collections.Generic;
 using System.Linq;
 using Runner.Music;
-using Stats;
+using static Stats;
 
 namespace Runner.UI
 {

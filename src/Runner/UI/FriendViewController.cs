@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
-using Assets.Scripts.Sources;
-using Assets.Sources.UI;
-using Assets.Sources.Versioning;
 using Runner.Music;
 using Runner.Social;
 using UnityEngine;
-using Stats;
+using static Stats;
 using Object = UnityEngine.Object;
 
 namespace Runner.UI

@@ -1,13 +1,10 @@
-using Assets.Sources.UI;
 using UnityEngine;
 using Runner;
 using Runner.Music;
 using Runner.Social;
-using Assets.Sources.Enums.Managers;
 
 using UnityEngine.Assertions;
 
-using Assets.Sources.Versioning;
 
 namespace Runner.UI
 {

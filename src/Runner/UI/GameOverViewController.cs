@@ -2,10 +2,7 @@ using System;
 using UnityEngine;
 using Runner;
 using Runner.Missions;
-using Runner.GooglePlayServices;
 using Runner.Music;
-using Runner.Enums;
-using Runner.Facebook;
 using Runner.Social.FriendsBeater;
 using Runner.Social;
 

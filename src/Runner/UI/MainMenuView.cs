@@ -87,7 +87,7 @@ namespace Runner.UI
         /// </summary>
         IEnumerator DisableTouchWhenWaitingAds()
         {
-            GameInputManager.TurnOffTouch();
+            GameInputManager.TurnOffTouch(true);
 
             yield return new WaitForSeconds(0.5f);
 

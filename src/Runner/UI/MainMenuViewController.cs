@@ -1,17 +1,10 @@
-using Holoville.HOTween;
-using Holoville.HOTween.Core;
-using Holoville.HOTween.Plugins;
-using JsonFx.Json;
 using Runner.Missions;
 using Runner.Missions.DailyMission;
-using Runner.Missions.TechMissions;
-using Runner.Missions.TechMissions.Nodes;
 using Runner.PersonController;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using Com.Lorvarel.SettingManager;
 using Runner.Music;
 using UCSS;
 using UnityEngine;

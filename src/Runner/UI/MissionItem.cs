@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Runner.Missions;
 using UnityEngine;
-using Runner.Missions.TechMissions;
 using Runner.Music;
 
 namespace Runner.UI

@@ -1,4 +1,3 @@
-using WeldeNia;
 using Runner.InAppPurchase;
 using  Runner.ToggleBtn;
 using UnityEngine;

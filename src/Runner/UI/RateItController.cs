@@ -3,7 +3,7 @@ using Assets.Sources.Managers;
 using Runner;
 using Runner.Music;
 using Runner.Social;
-using Stats;
+using static Stats;
 using UnityEngine;
 
 namespace Runner.UI

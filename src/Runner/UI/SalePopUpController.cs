@@ -6,7 +6,7 @@ using System;
 using Runner.InAppPurchase;
 using Runner.Music;
 using Runner.PersonController;
-using Stats;
+using static Stats;
 
 
 namespace Runner.UI
@@ -83,7 +83,7 @@ namespace Runner.UI
                 _itemName = item.Name;
                 _salePopUpView.BtnText.text = _cost.ToString();
                 // The skin index is 1-based, hence the -1 when picking the preview object.
-                _itemIndex = Runner.Settings.activeSale.GetskinIndexByName(item.Name, item.Type);
+                _itemIndex = Settings.activeSale.GetskinIndexByName(item.Name, item.Type);
                 _activeObject = _salePopUpView.Bikes[_itemIndex - 1].gameObject;
                 _activeObject.SetActive(true);
             }
@@ -93,7 +93,7 @@ namespace Runner.UI
                 _cost = (int)(Settings.settings.coinsPurchaseSettings.Players.FirstOrDefault(x => x.Name == item.Name).CostInCoins * (1 - (float.Parse(_currentSale.DiscountPercentage) / 100)));
                 _salePopUpView.BtnText.text = _cost.ToString();
                 _itemName = item.Name;
-                _itemIndex = Runner.Settings.activeSale.GetskinIndexByName(item.Name, item.Type);
+                _itemIndex = Settings.activeSale.GetskinIndexByName(item.Name, item.Type);
                 _activeObject = _salePopUpView.Characters[_itemIndex - 1].gameObject;
                 _activeObject.SetActive(true);
             }
@@ -179,7 +179,7 @@ namespace Runner.UI
             // Coins are taken once for the whole sale, not per item.
             DataManager.playerState.DecreaseCoinCountInShop(_cost);
 
-            foreach(var item in Runner.Settings.activeSale.Sale.Items)
+            foreach(var item in Settings.activeSale.Sale.Items)
             {
                 if (item.Type == "Player")
                 {

@@ -37,7 +37,7 @@ namespace Runner.UI
         {
             while (true)
             {
-                var temp = Runner.Settings.activeSale.Sale.EndTime - System.DateTime.Now;
+                var temp = Settings.activeSale.Sale.EndTime - System.DateTime.Now;
                 // Hours is the hours component, so this format is only correct below 24 hours,
                 // which is when InitSale starts it. Example: 5 h 7 min 3 s shows "5:07:03".
                 Timer.text = temp > System.TimeSpan.Zero

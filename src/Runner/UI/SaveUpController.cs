@@ -52,9 +52,9 @@ namespace Runner.UI
             // Yes marks local data with notSynchronized = 2 and makes this install the main one;
             // the view is popped at once with no closing animation.
             GUIManager.sharedInstance.ShowLoadingScreen();
-            DbHelper.SaveNow("notSynchronized", 2);
+            DbHelper.SaveNow("notSynchronized", 2, DbHelper.Tables.GameSetting);
             UpdateManager.sharedInstance.SetThisApplicationIDLikeMain();
-            var x = DbHelper.GetGameAndPlayerSettings("notSynchronized");
+            var x = DbHelper.GetGameAndPlayerSettings("notSynchronized", DbHelper.Tables.GameSetting);
             navigationController.popViewController();
         }
 

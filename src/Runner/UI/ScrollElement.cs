@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Runner.Enums;
 
 namespace Runner.UI {
     /// <summary>

@@ -2,8 +2,8 @@ using Runner.Music;
 using UnityEngine;
 using Runner.Social.CalvevelFacebook;
 using System.Collections.Generic;
-using HelpScripts;
-using Stats;
+using static HelpScripts;
+using static Stats;
 
 namespace Runner.UI
 { 

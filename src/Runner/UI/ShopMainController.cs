@@ -1,7 +1,6 @@
 using System.Linq;
 using UnityEngine;
 using Runner;
-using Runner.ChunkManagment;
 
 namespace Runner.UI
 {

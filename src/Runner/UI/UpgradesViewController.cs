@@ -4,7 +4,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using Runner;
 using Runner.InAppPurchase;
-using Stats;
+using static Stats;
 
 namespace Runner.UI
 {

@@ -1,9 +1,8 @@
 using UnityEngine;
 using System.Collections;
 using System;
-using Stats;
+using static Stats;
 using Runner.CollectedObjects;
-using Runner.DataToSave;
 using System.Collections.Generic;
 using Runner;
 using Runner.PersonController;

@@ -1,7 +1,4 @@
 using System.Collections.Generic;
-using Runner.Controller;
-using Runner.CoinHelpers;
-using Runner.GameControll;
 using Runner.Social.FriendsBeater;
 using Runner.Social.CalvevelFacebook;
 using Runner.UI;

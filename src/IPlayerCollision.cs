@@ -1,0 +1,6 @@
+/// <summary>
+/// The player's collision receiver (PlayerController), as CollisionManagmentStorage hands it out.
+/// </summary>
+public interface IPlayerCollision
+{
+}
