@@ -38,6 +38,7 @@ namespace Host
             }
             SoundsManager soundsManager = audio.AddComponent<SoundsManager>();
             soundsManager.backgroundMusic = audio.AddComponent<AudioSource>();
+            soundsManager.backgroundMusic.loop = true;
             soundsManager.coinsSoundAudioSource = audio.AddComponent<AudioSource>();
 
             World.BuildPlayer();

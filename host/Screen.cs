@@ -64,6 +64,8 @@ namespace Host
             PlayerState player = DataManager.playerState;
             output.WriteLine(string.Format("status: state={0} distance={1:F0} score={2:F0} coins={3} wrenches={4}",
                 GameManager.gameState, player.Distance, player.CurrentScores, DbHelper.IsInit ? player.CoinCountTotal : 0, DbHelper.IsInit ? player.KeyCount : 0));
+            output.WriteLine("playing: " + string.Join(", ", Visible().SelectMany(g => g.GetComponents<AudioSource>())
+                .Where(a => a.isPlaying).Select(a => a.clip.name)));
             output.WriteLine("----");
             output.Flush();
         }

@@ -847,14 +847,21 @@ namespace UnityEngine
         }
 
         /// <summary>A script's instance: through its parameterless constructor, or, where it has none, created
-        /// without one as Unity's native side does.</summary>
+        /// as Unity's native side does, running only the engine's own base constructors.</summary>
         internal static Component Create(Type type)
         {
             if (type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
             {
                 return (Component)Activator.CreateInstance(type, true);
             }
-            return (Component)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
+            Component c = (Component)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
+            Type baseType = type.BaseType;
+            while (baseType.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null)
+            {
+                baseType = baseType.BaseType;
+            }
+            baseType.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null).Invoke(c, null);
+            return c;
         }
 
         /// <summary>As Unity's serializer does for a new script: serialized fields of a [Serializable] class,

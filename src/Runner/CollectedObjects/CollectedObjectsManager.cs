@@ -625,7 +625,8 @@ namespace Runner.CollectedObjects
 	}
 
 	/// <summary>
-	/// Fuel-limited vehicle. In the shield tutorial, progress never reaches 0 and does not expire.
+	/// Fuel-limited vehicle. In the shield tutorial, progress decays slowly and the ride ends at the
+	/// block value.
 	/// </summary>
 	public class ShieldProgress : CollectedObjectWithProgressBase
 	{
@@ -665,8 +666,13 @@ namespace Runner.CollectedObjects
 		{
 			if (IsBonusActive && !preDeactivatePeriod) {
 				GamePlayView.sharedInstance.UpdateShieldUIValue ();
+				// The tutorial ride lasts until its decaying bar is down to the block value, which
+				// completes the shield tutorial; from then on the normal timing ends it.
 				if (!TutorialManager.IsShieldTutorialCompleated) {
-					return;
+					if (1 / hyperbolaProgress > SHIELD_TUTORIAL_PROGRESS_BLOCK_VALUE) {
+						return;
+					}
+					TutorialManager.SetShieldTutorialCompleated ();
 				}
 				// Starts blinking once 5 s are left.
 				if (!PlayerModelController.sharedInstance.blinkIsActive && DataManager.playerState.ShieldStartTime + DataManager.playerState.ShieldBoostDuration - 5f <= Time.time) {

@@ -77,6 +77,7 @@ namespace Runner.PersonController
 
 		bool isDead;
 		Platform currentPlatform;
+		int shownCheckPoint;
 
 		void Awake()
 		{
@@ -136,6 +137,7 @@ namespace Runner.PersonController
 			}
 			// The rider is moving again after a crash, so obstacles count once more.
 			DeathCollisionScript.IngoreDoubleCollisions = false;
+			ShowTutorialTip();
 
 			float deltaTime = Time.deltaTime;
 			RunSpeed = Mathf.Min(maxSpeed, RunSpeed + speedAcceleration * deltaTime);
@@ -199,6 +201,22 @@ namespace Runner.PersonController
 				currentPlatform = platform;
 			}
 			PlatformManager.sharedInstance.OnPlayerDistanceChange();
+		}
+
+		/// <summary>
+		/// In the tutorial, a checkpoint just counted by SetCheckPoint or SetCheckPointSpecial shows its
+		/// tip, the ride standing still until the tip's finger animation ends (TutorialManager.Close).
+		/// After a tutorial death the count went one back, so passing that checkpoint again shows its
+		/// tip again.
+		/// </summary>
+		void ShowTutorialTip()
+		{
+			if (TutorialManager.TutorialGame && TutorialManager.checkPointNumber > shownCheckPoint)
+			{
+				TutorialManager.Open();
+				Time.timeScale = 0;
+			}
+			shownCheckPoint = TutorialManager.checkPointNumber;
 		}
 
 		float LaneX(int lane)
@@ -418,8 +436,13 @@ namespace Runner.PersonController
 			MainCamera.sharedInstance.BeginFollow();
 		}
 
+		/// <summary>
+		/// PlatformManager builds the world again from the start platform at the origin, and only
+		/// within renderDistance of the rider, so the rider goes back there (as on game finish).
+		/// </summary>
 		void OnRestart()
 		{
+			cachedTransform.position = Vector3.zero;
 			StartRun();
 		}
 
@@ -445,6 +468,7 @@ namespace Runner.PersonController
 		void OnGameFinished()
 		{
 			CancelInvoke("RespawnOnTutorial");
+			cachedTransform.position = Vector3.zero;
 			isDead = false;
 			isJumping = false;
 			isTurning = false;
