@@ -22,28 +22,35 @@ namespace Host
             Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
             string data = args.Length > 0 ? Path.GetFullPath(args[0])
                 : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".runner-game");
+            Run(data, Console.In, Console.Out);
+            return 0;
+        }
+
+        /// <summary>Starts the game on the device whose data folder is given and runs the typed commands.</summary>
+        public static void Run(string data, TextReader input, TextWriter output)
+        {
             PrepareDevice(data);
             Scenes.Register();
             Engine.LoadScene(Scenes.PreloadScene);
             Engine.Step();
-            Screen.Print(Console.Out);
+            Screen.Print(output);
             Engine.Run(Scenes.BootSeconds);
-            Screen.Print(Console.Out);
+            Screen.Print(output);
             string line;
-            while (!Engine.HasQuit && (line = Console.ReadLine()) != null)
+            while (!Engine.HasQuit && (line = input.ReadLine()) != null)
             {
                 line = line.Trim();
                 if (line.Length == 0)
                 {
                     continue;
                 }
-                if (Execute(line))
+                if (Execute(line, output))
                 {
-                    Screen.Print(Console.Out);
+                    Screen.Print(output);
                 }
             }
             Engine.Quit();
-            return 0;
+            UnityEngine.Debug.LogWriter.Dispose();
         }
 
         /// <summary>The device: its data folder holds the game's files and a copy of the shipped
@@ -67,7 +74,7 @@ namespace Host
         }
 
         /// <summary>Runs one command; false when it was not understood or its target is not on screen.</summary>
-        public static bool Execute(string line)
+        public static bool Execute(string line, TextWriter output)
         {
             string[] parts = line.Split(new[] { ' ' }, 2);
             string arg = parts.Length > 1 ? parts[1].Trim() : "";
@@ -77,7 +84,7 @@ namespace Host
                     GameObject target = Screen.FindClickable(arg);
                     if (target == null || !UICamera.Click(target))
                     {
-                        Console.WriteLine("not on screen: " + arg);
+                        output.WriteLine("not on screen: " + arg);
                         return false;
                     }
                     Engine.Run(SettleSeconds);
@@ -91,7 +98,7 @@ namespace Host
                         case "up": delta = new Vector2(0, 300); break;
                         case "down": delta = new Vector2(0, -300); break;
                         default:
-                            Console.WriteLine("unknown swipe: " + arg);
+                            output.WriteLine("unknown swipe: " + arg);
                             return false;
                     }
                     Vector2 start = new Vector2(640, 360);
@@ -117,7 +124,7 @@ namespace Host
                     float seconds;
                     if (!float.TryParse(arg, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds) || seconds < 0)
                     {
-                        Console.WriteLine("wait needs seconds: " + arg);
+                        output.WriteLine("wait needs seconds: " + arg);
                         return false;
                     }
                     Engine.Run(seconds);
@@ -128,7 +135,7 @@ namespace Host
                     Engine.Quit();
                     return false;
                 default:
-                    Console.WriteLine("unknown command: " + line);
+                    output.WriteLine("unknown command: " + line);
                     return false;
             }
         }

@@ -1,0 +1,28 @@
+using System.Linq;
+using Xunit;
+
+namespace Tests
+{
+    public class StartTests
+    {
+        [Fact]
+        public void FreshStartShowsTheSplashThenTheMenuAndPlayStartsTheTutorialRide()
+        {
+            string data = HostProcess.NewFolder();
+            string output = HostProcess.Run(data, "tap btnShop\nfly\ntap btnPlay\nwait 2\nquit\n");
+            var screens = HostProcess.Screens(output);
+
+            Assert.StartsWith("label Tip: ", screens[0][0]);
+            Assert.Contains("status: state=None distance=0 score=0 coins=0 wrenches=0", screens[0]);
+            Assert.Contains("label labelHighScore: 0", screens[1]);
+            Assert.Contains("label coinsLabel: [b]0", screens[1]);
+            Assert.Contains("label keysLabel: [b]0", screens[1]);
+            Assert.Equal(new[] { "button btnPlay" }, screens[1].Where(l => l.StartsWith("button")));
+            Assert.Contains("not on screen: btnShop", output);
+            Assert.Contains("unknown command: fly", output);
+            Assert.Equal(4, screens.Count);
+            Assert.Matches(@"status: state=OnPlay distance=([1-9]\d*)", screens[3].First(l => l.StartsWith("status")));
+            Assert.DoesNotContain("Exception", HostProcess.Log(data));
+        }
+    }
+}
