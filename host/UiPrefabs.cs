@@ -41,7 +41,11 @@ namespace Host
             gui.PopUpMissionDonePrefab = PopUpMissionDone();
             gui.NotEnoughMoneyPrefab = View<NotEnoughMoneyView>(v => Play(v.tw_alpha_bg, v.tw_alpha, v.tw_scale)).gameObject;
             gui.RateIt = View<RateItView>(v => Play(v.tw_alpha_bg, v.tw_alpha, v.tw_scale)).gameObject;
-            gui.SavePopUp = View<SaveUpView>(v => Play(v.tw_alpha, v.tw_scale)).gameObject;
+            gui.SavePopUp = View<SaveUpView>(v =>
+            {
+                Play(v.tw_alpha, v.tw_scale);
+                v.labelMessage.text = "Progress saved on another device was found. Load it?";
+            }).gameObject;
             gui.FacebookPopUp = FacebookPopUp();
             gui.UpdateInfoPopUp = View<UpdateInfoPopUpView>(v => Play(v.alpha_bg, v.alpha, v.scale)).gameObject;
             gui.SalePopUp = SalePopUp();
@@ -51,6 +55,7 @@ namespace Host
             {
                 GameObject go = new GameObject("LoadingScreen");
                 go.AddComponent<UISprite>();
+                go.AddComponent<LoadScreenLogic>();
                 return go;
             });
             CoinFlash coinFlash = View<CoinFlash>(v => Play(v.FirstTween, v.SecondTween, v.ThirdTween));
@@ -73,7 +78,7 @@ namespace Host
             return new[]
             {
                 BoostItem<AdditionalPointsBoostItem>(Bonus.TypeOfBonus.AdditionalScore),
-                BoostItem<BaseForBoostItems>(Bonus.TypeOfBonus.DoubleCoin),
+                BoostItem<DoubleCoinBoostItem>(Bonus.TypeOfBonus.DoubleCoin),
             };
         }
 
@@ -150,11 +155,11 @@ namespace Host
             return Setup(Child(parent, name).AddComponent(type == typeof(UIButtonColor) ? typeof(UIButton) : type));
         }
 
-        /// <summary>What a widget of each kind needs: a button a collider, a tween its stopped start, a toggle
-        /// its "off" face hidden, a game component its own widgets.</summary>
+        /// <summary>What a widget of each kind needs: a button or a slider a collider, a tween its stopped start,
+        /// a toggle its "off" face hidden, a game component its own widgets.</summary>
         static T Setup<T>(T c) where T : Component
         {
-            if (c is UIButtonColor || c is UIToggleStateBtn)
+            if (c is UIButtonColor || c is UIToggleStateBtn || c is UISlider)
             {
                 c.gameObject.AddComponent<BoxCollider>();
             }

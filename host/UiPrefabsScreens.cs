@@ -63,6 +63,9 @@ namespace Host
                     bar.inScreenAlign = bar is CircleProgressBarDaily || bar is CircleProgressBarShield ? CircleProgressBar.ScreenAlign.RIGHT : CircleProgressBar.ScreenAlign.LEFT;
                     bar.gameObject.SetActive(false);
                 }
+                Caption(v.spriteDoubleScore.gameObject, "Double score");
+                Caption(v.spriteHighJump.gameObject, "High jump");
+                Caption(v.spriteMagnet.gameObject, "Magnet");
                 Under(Child(v, "Top"), v.btnPause, v.labelScore, v.labelCoins, v.labelMultipler);
 
                 GameObject bag = Child(v, "CoinsBag");
@@ -104,6 +107,7 @@ namespace Host
             Build(offer);
             button.AddComponent<UIButton>().onClick.Add(new EventDelegate(offer, "ActivateBonuses"));
             button.AddComponent<BoxCollider>();
+            Caption(button, "Multi boost");
             button.SetActive(false);
         }
 

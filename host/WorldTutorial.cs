@@ -68,11 +68,11 @@ namespace Host
             tutorial.CollectTutorialBonuses = new[] { magnet, highJump };
             tutorial.Tips = new[]
             {
-                Tip("TipSwipeLeft", Vector3.left),
-                Tip("TipSwipeRight", Vector3.right),
-                Tip("TipSwipeUp", Vector3.up),
-                Tip("TipSwipeUpHigh", Vector3.up),
-                Tip("TipSwipeRightMagnet", Vector3.right),
+                Tip("TipSwipeLeft", Vector3.left, "Swipe left"),
+                Tip("TipSwipeRight", Vector3.right, "Swipe right"),
+                Tip("TipSwipeUp", Vector3.up, "Swipe up to jump"),
+                Tip("TipSwipeUpHigh", Vector3.up, "Swipe up for a high jump"),
+                Tip("TipSwipeRightMagnet", Vector3.right, "Swipe right for the magnet"),
             };
         }
 
@@ -121,8 +121,8 @@ namespace Host
 
         /// <summary>A tutorial tip (prefab): a finger sliding the way the swipe goes, over a static hint. The
         /// finger's tween ends in FingerAnimation.MyVoid, which closes the tip and lets time run again; it runs
-        /// in real time, as the tip is shown with the ride stopped.</summary>
-        static UIWidget Tip(string name, Vector3 direction)
+        /// in real time, as the tip is shown with the ride stopped. The hint reads what to do.</summary>
+        static UIWidget Tip(string name, Vector3 direction, string hint)
         {
             return Engine.Prefab(() =>
             {
@@ -138,7 +138,9 @@ namespace Host
                 finger.Tween.ignoreTimeScale = true;
                 finger.Tween.onFinished.Add(new EventDelegate(finger.MyVoid));
                 finger.TweenAlpha = FadeOut(fingerObject);
-                finger.StaticTweenAlpha = FadeOut(Empty(tip, "Hint", Vector3.zero));
+                GameObject hintObject = Empty(tip, "Hint", Vector3.zero);
+                hintObject.AddComponent<UILabel>().text = hint;
+                finger.StaticTweenAlpha = FadeOut(hintObject);
                 return tip;
             }).GetComponent<UIWidget>();
         }

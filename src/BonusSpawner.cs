@@ -98,7 +98,10 @@ public class BonusSpawner : CollectedPlatfromObject, IReciveRaycastFromMovingObs
 			}
 		}
 
-		// Reached with null when the first branches return nothing; Instantiate then throws.
+		// Nothing is placed when every rune is already on the road.
+		if (newObject == null) {
+			return;
+		}
 		activeRune = (RuneObject)Instantiate (newObject);
         activeRune.gameObject.SetActive(true);
         activeRune.cachedTransform.parent = cachedTransform;
@@ -166,16 +169,15 @@ public class BonusSpawner : CollectedPlatfromObject, IReciveRaycastFromMovingObs
 
     /// <summary>
     /// Roulette over occurrence percents: items whose percent is at least a point in 0..100
-    /// qualify, and names already in ActiveRuneObjects are skipped. The loop only ends once a new
-    /// name is returned, so it never exits if every item is active or none can reach the drawn
-    /// point.
+    /// qualify, and names already in ActiveRuneObjects are skipped. Returns null once every item is
+    /// active; while none can reach the drawn point, it draws again.
     /// </summary>
     private RuneObject GetRandomItem(RuneObject[] probs)
     {
         var arrProbs = probs.Where(x => !BonusManager.shared.ActiveRuneObjects.Contains(x.name)).ToArray();
         RuneObject[] results = null;
         float randomPoint =0f;
-        while (true)
+        while (arrProbs.Length > 0)
         {
             randomPoint = UnityEngine.Random.value * 100;
             // With percents 100 and 30 and a point of 50, only the 100 item qualifies; a point of
@@ -201,6 +203,7 @@ public class BonusSpawner : CollectedPlatfromObject, IReciveRaycastFromMovingObs
             }
             arrProbs = probs.Where(x => !BonusManager.shared.ActiveRuneObjects.Contains(x.name)).ToArray();
         }
+        return null;
     }
 
 	/// <summary>

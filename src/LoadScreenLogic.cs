@@ -1,8 +1,31 @@
+using UnityEngine;
+
 /// <summary>
-/// State of the loading screen. ShowSettingsPopUp is set when the server holds progress saved from
-/// another device, so the user is asked which copy to keep.
+/// The loading screen shown over the UI while a Facebook login and the progress sync run (GUIManager
+/// LoadingScreen). When the sync ends (UpdateManager.SetSyncState) it closes; if the server held
+/// progress saved from another device (ShowSettingsPopUp), the user is first asked which copy to keep.
 /// </summary>
-public static class LoadScreenLogic
+public class LoadScreenLogic : MonoBehaviour
 {
     public static bool ShowSettingsPopUp;
+
+    void OnEnable()
+    {
+        UpdateManager.SetSyncState += OnSyncState;
+    }
+
+    void OnDisable()
+    {
+        UpdateManager.SetSyncState -= OnSyncState;
+    }
+
+    void OnSyncState()
+    {
+        if (ShowSettingsPopUp)
+        {
+            ShowSettingsPopUp = false;
+            UpdateManager.sharedInstance.ShowLoadSavePopUP();
+        }
+        Destroy(gameObject);
+    }
 }

@@ -151,7 +151,7 @@ public class PopUpGetBonusView : MonoBehaviour
     void onButtonMoneyYesClick()
     {
         NotEnoughMoneyCotroller.OnButtonYesClick -= onButtonMoneyYesClick;
-        NotEnoughMoneyCotroller.OnButtonYesClick -= onButtonMoneyNoClick;
+        NotEnoughMoneyCotroller.OnButtonNoClick -= onButtonMoneyNoClick;
         PurchaseManager.PropertyChanged += PropertyChanged;
         PurchaseManager.FastPurchase(saleWish, PurchaseMethod.SEMIBUY);
         NotEnoughMoneyCotroller.ControllerInstance.Close();
@@ -163,8 +163,8 @@ public class PopUpGetBonusView : MonoBehaviour
         // Declining resumes time and clears any input gathered while frozen.
         Time.timeScale = 1;
 
-        NotEnoughMoneyCotroller.OnButtonNoClick -= onButtonMoneyYesClick;
-        NotEnoughMoneyCotroller.OnButtonYesClick -= onButtonMoneyNoClick;
+        NotEnoughMoneyCotroller.OnButtonYesClick -= onButtonMoneyYesClick;
+        NotEnoughMoneyCotroller.OnButtonNoClick -= onButtonMoneyNoClick;
 
         NotEnoughMoneyCotroller.ControllerInstance.Close();
     }
@@ -176,6 +176,11 @@ public class PopUpGetBonusView : MonoBehaviour
         if (e.PropertyName == "True")
         {
             Buy();
+        }
+        else
+        {
+            // Unpaid, play goes on as after declining.
+            Time.timeScale = 1;
         }
         PurchaseManager.PropertyChanged -= PropertyChanged;
     }

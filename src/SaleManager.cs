@@ -222,6 +222,7 @@ public class SaleManager : MonoBehaviour
             localSale.StartTime = Settings.activeSale.Sale.StartTimeSerialize;
             localSale.ItemName = Settings.activeSale.Sale.ItemName;
             localSale.ItemDescription = Settings.activeSale.Sale.ItemDescription;
+            localSale.DiscountPercentage = Settings.activeSale.Sale.DiscountPercentage;
             DbHelper.Connection.Update(localSale);
         }
         else
@@ -233,7 +234,7 @@ public class SaleManager : MonoBehaviour
                 ItemName = Settings.activeSale.Sale.ItemName,
                 ItemDescription = Settings.activeSale.Sale.ItemDescription,
                 IsLocal = 1,
-                DiscountPercentage = "10",
+                DiscountPercentage = Settings.activeSale.Sale.DiscountPercentage,
             };
             DbHelper.Connection.Insert(saleSetting);
         }

@@ -709,7 +709,7 @@ public sealed class SocialNetworkingManager : MonoBehaviour
 
 		byte[] cache = null;
 
-		if (FileLoader.LoadTextureFile(avatarPath + userInfo.ImageName, out cache) != FileLoader.LoadingState.Loaded)
+		if (FileLoader.LoadTextureFile(avatarPath + userInfo.ImageName, out cache) == FileLoader.LoadingState.Loaded)
 		{
 			userInfo.ImageState = UserInfo.UserInfoState.IS_LOADING;
 

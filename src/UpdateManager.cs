@@ -282,7 +282,7 @@ public class UpdateManager : MonoBehaviour
 							DataManager.playerState.SetBikeSkinAvailable (int.Parse(records[records.Length - 1].ToString ()), true);
 						}
 					}
-					else if (availablePlayerSkins.Count > 0 && availablePlayerSkins[0] != string.Empty)
+					if (availablePlayerSkins.Count > 0 && availablePlayerSkins[0] != string.Empty)
 					{
 						foreach (var records in availablePlayerSkins)
 						{
@@ -526,7 +526,7 @@ public class UpdateManager : MonoBehaviour
 		if (requestedFriendCount <= 0)
 		{
 			requestedFriendCount = 0;
-			DbHelper.SaveFriendsInDb (SocialNetworkingManager.GetFriendsList(false));
+			DbHelper.SaveFriendsInDb (SocialNetworkingManager.GetFriendsList(true));
 
 			if (OnFriendScoreUpdate != null)
 			{

@@ -1,5 +1,6 @@
 // A small replacement of NGUI's UIProgressBar and UISlider (outside code that can't be had), written
-// from the game's callers: a value from 0 to 1 that reports its changes through onChange.
+// from the game's callers: a value from 0 to 1 that reports its changes through onChange; a slider also
+// takes taps.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -34,11 +35,29 @@ public class UIProgressBar : MonoBehaviour
 
     void Start()
     {
+        OnStart();
         // As NGUI does, the bar reports its value once when it starts (SettingsViewController skips it).
         EventDelegate.Execute(onChange);
+    }
+
+    protected virtual void OnStart()
+    {
     }
 }
 
 public class UISlider : UIProgressBar
 {
+    /// <summary>As NGUI's slider: presses on the background's collider, or else on the slider's own, move the
+    /// thumb to where they land. The host's tap has no position; it lands at the end away from the thumb, so a
+    /// tap flips an on/off slider.</summary>
+    protected override void OnStart()
+    {
+        GameObject bg = backgroundWidget != null && backgroundWidget.GetComponent<Collider>() != null ? backgroundWidget.gameObject : gameObject;
+        UIEventListener.Get(bg).onClick += OnPressBackground;
+    }
+
+    void OnPressBackground(GameObject go)
+    {
+        value = value < 0.5f ? 1f : 0f;
+    }
 }

@@ -731,6 +731,7 @@ namespace UnityEngine
             {
                 MarkDestroyed(child.gameObject);
             }
+            go.transform.children.RemoveAll(t => t.destroyed); // as in Unity, destroyed children no longer count in childCount
             foreach (Component c in go.components.ToArray())
             {
                 MonoBehaviour mb = c as MonoBehaviour;

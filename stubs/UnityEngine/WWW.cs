@@ -1,7 +1,8 @@
-// Stand-in for the Unity engine's WWW and WWWForm: real HTTP(S) and file:// requests, done before the
-// constructor returns. The device has no other network: the setting UNITY_WWW_MAP (an environment
-// variable, "fromPrefix=toPrefix;..." ) points the servers the code names at this machine (a file:// folder
-// or a server on 127.0.0.1); any other address that is not loopback fails as an unreachable host.
+// Stand-in for the Unity engine's WWW and WWWForm: real HTTP(S) and file:// requests, fetched before the
+// constructor returns and, as in Unity, done from the next frame on. The device has no other network:
+// the setting UNITY_WWW_MAP (an environment variable, "fromPrefix=toPrefix;..." ) points the servers the
+// code names at this machine (a file:// folder or a server on 127.0.0.1); any other address that is not
+// loopback fails as an unreachable host.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -31,18 +32,20 @@ namespace UnityEngine
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(15) };
 
         byte[] content = new byte[0];
+        readonly int frame = Time.frameCount;
 
         public string url { get; private set; }
         public string error { get; private set; }
 
+        /// <summary>As in Unity, a request is never done in the frame that made it.</summary>
         public bool isDone
         {
-            get { return true; }
+            get { return Time.frameCount > frame; }
         }
 
         public float progress
         {
-            get { return 1f; }
+            get { return isDone ? 1f : 0f; }
         }
 
         public WWW(string url) : this(url, (WWWForm)null)

@@ -10,6 +10,20 @@ namespace Runner.Missions
             return MissionType.CollectMoney;
         }
 
+        public override void OnEnableMission()
+        {
+            base.OnEnableMission();
+            // Coins spent meanwhile (a skip on the pause screen) move the snapshot as well, so
+            // they are not taken off the progress.
+            MissionManager.EventSpendCoin += UpdateOldMissionValue;
+        }
+
+        public override void OnComplete()
+        {
+            MissionManager.EventSpendCoin -= UpdateOldMissionValue;
+            base.OnComplete();
+        }
+
         public override void UpdateOldMissionValue()
         {
             oldMissionValue = DataManager.playerState.CoinCountTotal;

@@ -145,8 +145,6 @@ namespace Runner.Missions
         {
             if (currentMissionValue >= completeMissionValue)
             {
-                // Querying completion also moves the mission to the run-once list.
-                GetMissionManager().MoveMissionToRunOnce(this);
                 return true;
             }
             return false;

@@ -290,8 +290,7 @@ namespace Runner.Missions
             {
                 item.Value.Init(this);
 
-                // A mission is enabled only when its level is at most the current multiplier. The
-                // test here is ">", while UpdateDisabledMissionList uses "<".
+                // A mission is enabled only when its level is at most the current multiplier.
                 if (item.Value.GetMissionLevel() > DataManager.playerState.PlayerMultiplier)
                     disableMission.Add(item.Value);
                 else
@@ -449,6 +448,10 @@ namespace Runner.Missions
             m_totalCompleteMissionCount = 0;
 
             activeMission.Clear();
+            enableMission.Clear();
+            disableMission.Clear();
+            coolDownMissions.Clear();
+            runOnceMission.Clear();
             DbHelper.CleanMissionState();
         }
 
@@ -677,7 +680,7 @@ namespace Runner.Missions
                 Stats.Statistics.CustomEventWithParametrs(Stats.Events.IncLvlMultiplay, new Dictionary<string,
                     string>(1) {{"Multiplier LvL", DataManager.playerState.PlayerMultiplier.ToString()}});
 
-                // A higher multiplier can unlock missions whose level is now below it.
+                // A higher multiplier unlocks the missions whose level it now reaches.
                 UpdateDisabledMissionList();
             }
         }
@@ -762,9 +765,9 @@ namespace Runner.Missions
             for (var i = 0; i < disableMission.Count; i++)
             {
                 Mission m = disableMission[i];
-                if (m.GetMissionLevel() < DataManager.playerState.PlayerMultiplier)
+                if (m.GetMissionLevel() <= DataManager.playerState.PlayerMultiplier)
                 {
-                    disableMission.Remove(m);
+                    disableMission.RemoveAt(i--);
                     enableMission.Add(m);
                 }
             }

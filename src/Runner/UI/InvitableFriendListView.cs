@@ -174,9 +174,9 @@ namespace Runner.UI
 
         string GetHash(Social.CalvevelFacebook.UserInfo uinfo)
         {
-            // string.GetHashCode is not guaranteed stable across runtimes or processes, and two
-            // friends with the same full name share a key.
-            return (uinfo.UserName + uinfo.UserLastName).GetHashCode().ToString();
+            // The full name, the same on every start (a string's GetHashCode is not); two friends
+            // with the same full name share a key.
+            return (uinfo.UserName + uinfo.UserLastName);
         }
 
         public void LoadLeaderboard()

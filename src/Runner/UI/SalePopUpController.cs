@@ -112,6 +112,7 @@ namespace Runner.UI
             _activeObject.SetActive(true);
             UIEventListener.Get(_salePopUpView.btnClose.gameObject).onClick += OnBtnClose;
             UIEventListener.Get(_salePopUpView.btnBuy.gameObject).onClick += OnBtnBuy;
+            UIEventListener.Get(_salePopUpView.btnDone.gameObject).onClick += OnBtnClose;
         }
 
         public override void viewWillDisAppear()
@@ -121,6 +122,7 @@ namespace Runner.UI
             QueueManager.IngoreUpdateAfterClosePopUp = true;
             UIEventListener.Get(_salePopUpView.btnClose.gameObject).onClick -= OnBtnClose;
             UIEventListener.Get(_salePopUpView.btnBuy.gameObject).onClick -= OnBtnBuy;
+            UIEventListener.Get(_salePopUpView.btnDone.gameObject).onClick -= OnBtnClose;
         }
 
         private void OnBtnClose(GameObject sender)

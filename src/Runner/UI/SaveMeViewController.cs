@@ -150,13 +150,13 @@ namespace Runner.UI
         }
 
         /// <summary>
-        /// Post-increment: returns the old price. For example, 1 is returned and the stored price
-        /// becomes 2.
+        /// Returns the old price and raises the stored step: 1 is returned and the next price is 2.
         /// </summary>
         public int IncreasemRescurationPurchasePrice()
         {
 
-            int answ = DataManager.playerState.RescurationPurchasePrice++;
+            int answ = DataManager.playerState.RescurationPurchasePrice;
+            DataManager.playerState.IncreaseRescurationPurchasePrice();
             return answ;
         }
 
@@ -307,12 +307,12 @@ namespace Runner.UI
            return false;
         }
         /// <summary>
-        /// The friend key is string.GetHashCode of first name plus last name. This is not
-        /// guaranteed stable across runtimes, and two friends with the same names share a key.
+        /// The friend key is first name plus last name, so it is the same on every start (a string's
+        /// GetHashCode is not), and two friends with the same names share a key.
         /// </summary>
         private string GetHash(UserInfo uinfo)
         {
-           return String.Concat(uinfo.UserName , uinfo.UserLastName ).GetHashCode().ToString();
+           return String.Concat(uinfo.UserName , uinfo.UserLastName );
         }
         /// <summary>
         /// Returns no friends when not logged in to Facebook. Otherwise it drops friends whose

@@ -102,6 +102,7 @@ public class UIScrollViewCalvevel : MonoBehaviour
         SoundsManager.PlaySoundButtonClick();
         currentObjectIndex = index;
         UpdateElements();
+        UpdateCurrentPlayerCurrency();
         if (onElementChange != null)
         {
             onElementChange();
