@@ -32,9 +32,9 @@ namespace Host
             PrepareDevice(data);
             Scenes.Register();
             Engine.LoadScene(Scenes.PreloadScene);
-            Engine.Step();
+            Engine.Run(Scenes.SplashSeconds);
             Screen.Print(output);
-            Engine.Run(Scenes.BootSeconds);
+            Engine.Run(Scenes.BootSeconds - Scenes.SplashSeconds);
             Screen.Print(output);
             string line;
             while (!Engine.HasQuit && (line = input.ReadLine()) != null)

@@ -15,6 +15,9 @@ namespace Host
         public const string PreloadScene = "PreLoad";
         public const string GameScene = "GameScene";
 
+        /// <summary>When the splash is shown: its wait is over and GameScene is loading.</summary>
+        public const float SplashSeconds = 3.3f;
+
         /// <summary>Long enough for the splash's wait, the scene load and the main menu's entry animation.</summary>
         public const float BootSeconds = 6f;
 

@@ -49,6 +49,13 @@ namespace Host
                         output.WriteLine("label " + go.name + ": " + label.text.Replace("\n", "\\n"));
                     }
                 }
+                foreach (UnityEngine.UI.Image image in go.GetComponents<UnityEngine.UI.Image>())
+                {
+                    if (image.enabled)
+                    {
+                        output.WriteLine("image " + go.name + ": " + Mathf.RoundToInt(image.fillAmount * 100) + "%");
+                    }
+                }
                 foreach (UnityEngine.UI.Text text in go.GetComponents<UnityEngine.UI.Text>())
                 {
                     if (text.enabled && !string.IsNullOrEmpty(text.text))

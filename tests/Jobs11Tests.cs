@@ -62,7 +62,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J1_TheSplashShowsATipThenFacebookIsInitialisedAndTheMainMenuAppears()
+        public void J1_TheSplashShowsATipAndItsProgressThenFacebookIsInitialisedAndTheMainMenuAppears()
         {
             string[] tips = { "Double tap to activate protection", "You can buy upgrades in the shop", "Open magic boxes to unlock unique characters",
                 "The further you go, the better coin bonus you'll get", "Always keep some wrenches in stash", "You can upgrade powerups in the shop",
@@ -71,6 +71,7 @@ namespace Tests
             List<string[]> screens = Play(data, "");
 
             Assert.Contains(Label(screens[0], "Tip"), tips);
+            Assert.Matches(@"^image ProgressBar: [1-9]\d?%$", screens[0].Single(l => l.StartsWith("image ProgressBar")));
             Assert.Contains("status: state=None distance=0 score=0 coins=0 wrenches=0", screens[0]);
             Assert.Contains("button btnPlay", screens[1]);
             Assert.StartsWith("status: state=OnSceneLoaded", screens[1].First(l => l.StartsWith("status")));

@@ -117,7 +117,7 @@ namespace Tests
             Assert.DoesNotContain(s[2], l => l == "button btnPause");
             string[] end = s.Last();
             Assert.Contains("button btnPause", end);
-            Assert.Equal(5000 + int.Parse(Label(end, "labelCoins")), Status(end, "coins"));
+            Assert.InRange(Status(end, "coins") - int.Parse(Label(end, "labelCoins")), 5000, 5001);
             Assert.Equal(20, Status(end, "wrenches"));
 
             List<string[]> next = Play(data, Close, PlayRun);

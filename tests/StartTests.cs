@@ -6,14 +6,12 @@ namespace Tests
     public class StartTests
     {
         [Fact]
-        public void FreshStartShowsTheSplashThenTheMenuAndPlayStartsTheTutorialRide()
+        public void FreshStartShowsTheMenuSaysWhatItCannotDoAndPlayStartsTheTutorialRide()
         {
             string data = HostProcess.NewFolder();
             string output = HostProcess.Run(data, "tap btnShop\nfly\ntap btnPlay\nwait 2\nquit\n");
             var screens = HostProcess.Screens(output);
 
-            Assert.StartsWith("label Tip: ", screens[0][0]);
-            Assert.Contains("status: state=None distance=0 score=0 coins=0 wrenches=0", screens[0]);
             Assert.Contains("label labelHighScore: 0", screens[1]);
             Assert.Contains("label coinsLabel: [b]0", screens[1]);
             Assert.Contains("label keysLabel: [b]0", screens[1]);

@@ -23,6 +23,10 @@ namespace UnityEngine
         static int assetDepth;
         static string pendingScene;
         static AsyncOperation pendingOperation;
+        static float pendingSince;
+
+        /// <summary>How long an asynchronous scene load takes on the device, its progress rising to 0.9 meanwhile.</summary>
+        const float AsyncLoadSeconds = 0.5f;
 
         /// <summary>Host only: the simulated length of one frame in seconds.</summary>
         public static float FrameDuration = 1f / 30f;
@@ -97,6 +101,7 @@ namespace UnityEngine
         internal static AsyncOperation LoadSceneAsync(string name)
         {
             pendingScene = name;
+            pendingSince = Time.realtimeSinceStartup;
             pendingOperation = new AsyncOperation();
             return pendingOperation;
         }
@@ -120,13 +125,16 @@ namespace UnityEngine
             }
             Time.BeginFrame(FrameDuration);
             Input.NextFrame();
-            if (pendingScene != null)
+            if (pendingScene != null && Time.realtimeSinceStartup - pendingSince < AsyncLoadSeconds)
+            {
+                pendingOperation.progressValue = 0.9f * (Time.realtimeSinceStartup - pendingSince) / AsyncLoadSeconds;
+            }
+            else if (pendingScene != null)
             {
                 string scene = pendingScene;
                 AsyncOperation op = pendingOperation;
                 pendingScene = null;
                 pendingOperation = null;
-                op.progressValue = 0.9f;
                 LoadScene(scene);
                 op.progressValue = 1f;
                 op.done = true;
