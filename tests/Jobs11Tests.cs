@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
+using static Tests.ScreenText;
 
 namespace Tests
 {
@@ -34,11 +35,6 @@ namespace Tests
             int before = File.Exists(log) ? File.ReadAllText(log).Length : 0;
             run();
             return HostProcess.Log(data).Substring(before);
-        }
-
-        static string Label(string[] screen, string name)
-        {
-            return screen.First(l => l.StartsWith("label " + name + ": ")).Substring(name.Length + 8);
         }
 
         static string Playing(string[] screen)

@@ -5,25 +5,13 @@ using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using Xunit;
+using static Tests.ScreenText;
 
 namespace Tests
 {
     /// <summary>Jobs J8-J20 (issue 12): the main menu and a run, from Play to game over, run by typed commands.</summary>
     public class Jobs12Tests
     {
-        /// <summary>Screen 0 is the one after the start; screen i the one printed after command i (every command
-        /// must find its target).</summary>
-        static List<string[]> Screens(string output)
-        {
-            Assert.DoesNotContain("not on screen", output);
-            return HostProcess.Screens(output).Skip(1).ToList();
-        }
-
-        static string Commands(params string[] commands)
-        {
-            return string.Join("\n", commands) + "\nquit\n";
-        }
-
         static List<string[]> Play(string data, params string[] commands)
         {
             return Screens(HostProcess.Run(data, Commands(commands)));
@@ -33,31 +21,6 @@ namespace Tests
         static List<string[]> PlayScripted(string data, params string[] commands)
         {
             return Screens(new InProcessGame().Run(data, Commands(commands)));
-        }
-
-        static string[] Labels(string[] screen, string name)
-        {
-            return screen.Where(l => l.StartsWith("label " + name + ": ")).Select(l => l.Substring(name.Length + 8)).ToArray();
-        }
-
-        static string Label(string[] screen, string name)
-        {
-            return Labels(screen, name).Single();
-        }
-
-        static int Status(string[] screen, string key)
-        {
-            return int.Parse(Regex.Match(screen.Last(l => l.StartsWith("status")), key + @"=(\d+)").Groups[1].Value);
-        }
-
-        static string State(string[] screen)
-        {
-            return Regex.Match(screen.Last(l => l.StartsWith("status")), @"state=(\w+)").Groups[1].Value;
-        }
-
-        static bool Playing(string[] screen, string clip)
-        {
-            return screen.Last(l => l.StartsWith("playing:")).Contains(clip);
         }
 
         const string Close = "tap btnClose";

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using Xunit;
+using static Tests.ScreenText;
 
 namespace Tests
 {
@@ -45,11 +46,6 @@ namespace Tests
                 Match left = Regex.Match(l, @"\[146780\](.+?)\s+\[7bacb9\]\((-?\d+)");
                 return left.Success ? left.Groups[1].Value + ": " + left.Groups[2].Value + " left" : l.Substring(32) + ": done";
             }).ToArray();
-        }
-
-        static int Status(string[] screen, string name)
-        {
-            return int.Parse(Regex.Match(screen.Last(l => l.StartsWith("status")), name + @"=(\d+)").Groups[1].Value);
         }
 
         static string Repeat(string command, int times)

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using Xunit;
+using static Tests.ScreenText;
 
 namespace Tests
 {
@@ -14,38 +15,9 @@ namespace Tests
     /// the first local sale (Max at 25% for two days) made during the tutorial run.</summary>
     public class Jobs14Tests
     {
-        /// <summary>Screen 0 is the menu after the start; screen i is the one printed after command i. Every
-        /// command must have found its target.</summary>
-        static List<string[]> Screens(string output)
-        {
-            Assert.DoesNotContain("not on screen", output);
-            return HostProcess.Screens(output).Skip(1).ToList();
-        }
-
         static List<string[]> Play(string data, IEnumerable<string> commands, IDictionary<string, string> environment = null)
         {
             return Screens(HostProcess.Run(data, Commands(commands), environment));
-        }
-
-        static string Commands(IEnumerable<string> commands)
-        {
-            return string.Join("\n", commands) + "\nquit\n";
-        }
-
-        /// <summary>The texts of the visible labels of that name, in screen order.</summary>
-        static string[] Labels(string[] screen, string name)
-        {
-            return screen.Where(l => l.StartsWith("label " + name + ": ")).Select(l => l.Substring(name.Length + 8)).ToArray();
-        }
-
-        static int Status(string[] screen, string key)
-        {
-            return int.Parse(Regex.Match(screen.Last(l => l.StartsWith("status")), key + @"=(\d+)").Groups[1].Value);
-        }
-
-        static int Coins(string[] screen)
-        {
-            return Status(screen, "coins");
         }
 
         static int Wrenches(string[] screen)

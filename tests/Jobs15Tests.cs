@@ -7,6 +7,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using Xunit;
+using static Tests.ScreenText;
 
 namespace Tests
 {
@@ -114,16 +115,6 @@ namespace Tests
             {
                 System.Environment.SetEnvironmentVariable("UNITY_WWW_MAP", map);
             }
-        }
-
-        static string[] Labels(string[] screen, string name)
-        {
-            return screen.Where(l => l.StartsWith("label " + name + ": ")).Select(l => l.Substring(name.Length + 8)).ToArray();
-        }
-
-        static int Coins(string[] screen)
-        {
-            return int.Parse(Regex.Match(screen.Last(l => l.StartsWith("status")), @"coins=(\d+)").Groups[1].Value);
         }
 
         static string LogDuring(string data, Action run)
