@@ -50,6 +50,12 @@ namespace Tests
                 .Select(s => s.Split('\n').Select(l => l.Trim()).Where(l => l.Length > 0 && l != "----").ToArray()).ToList();
         }
 
+        /// <summary>The database file the game made in the device's data folder.</summary>
+        public static string Database(string data)
+        {
+            return Directory.GetFiles(Path.Combine(data, "StreamingAssets"), "*.byte").Single();
+        }
+
         public static string Log(string data)
         {
             return File.ReadAllText(Path.Combine(data, "log.txt"));

@@ -51,7 +51,7 @@ namespace Tests
 
         static string Db(string data, string sql, params object[] args)
         {
-            using (SQLiteConnection db = new SQLiteConnection(Path.Combine(data, "StreamingAssets", "BikeRushDB.byte")))
+            using (SQLiteConnection db = new SQLiteConnection(HostProcess.Database(data)))
             {
                 return db.ExecuteScalar<string>(sql, args);
             }

@@ -242,7 +242,7 @@ namespace Tests
             int[] firstPrices = prices.Where((p, i) => i == 0 || p != prices[i - 1]).Take(4).ToArray();
             Assert.Equal(new[] { 1, 2, 4, 6 }, firstPrices);
             Assert.Equal(new[] { 20, 20, 18, 14 }, firstPrices.Select(p => Status(saveMe.First(screen => Label(screen, "btnYesLable") == p.ToString()), "wrenches")));
-            Assert.Contains("placement \"Bike Rush (for revival)\" content watched and dismissed", HostProcess.Log(data));
+            Assert.Contains("(for revival)\" content watched and dismissed", HostProcess.Log(data));
             int afterVideo = s.IndexOf(saveMe.First(screen => Label(screen, "btnYesLable") == "2"));
             Assert.Contains(s.Take(afterVideo), screen => State(screen) == "OnPlay" && Status(screen, "distance") > Status(saveMe[0], "distance"));
         }

@@ -15,7 +15,7 @@ namespace Tests
     {
         internal static void Store(string data, string table, params string[] keysAndValues)
         {
-            using (SQLiteConnection db = new SQLiteConnection(Path.Combine(data, "StreamingAssets", "BikeRushDB.byte")))
+            using (SQLiteConnection db = new SQLiteConnection(HostProcess.Database(data)))
             {
                 for (int i = 0; i < keysAndValues.Length; i += 2)
                 {
@@ -26,7 +26,7 @@ namespace Tests
 
         static string Stored(string data, string table, string key)
         {
-            using (SQLiteConnection db = new SQLiteConnection(Path.Combine(data, "StreamingAssets", "BikeRushDB.byte")))
+            using (SQLiteConnection db = new SQLiteConnection(HostProcess.Database(data)))
             {
                 return db.ExecuteScalar<string>("SELECT Value FROM " + table + " WHERE Key = ?", key);
             }
