@@ -142,17 +142,24 @@ namespace Runner.UI
 		{
 			GUIManager.nativeBack -= Close;
 			SoundsManager.PlaySoundButtonClick();
+			// Opened from a screen other than the shop (friends, daily, game over), there is no shop
+			// underneath to bring back, as in BoostersViewController.
 			move[1].AddOnFinished(()=>{
 						navigationController.popViewController();
-						ShopMainController._darkness.SetActive(true);
+						if (ShopMainController._darkness != null)
+							ShopMainController._darkness.SetActive(true);
 						GameInputManager.SetTouchEnabledState(true);});
 			GameInputManager.SetTouchEnabledState(false);
 			сoinView.darkness.SetActive(false);
-			ShopMainController._darkness.SetActive(true);
+			if (ShopMainController._darkness != null)
+				ShopMainController._darkness.SetActive(true);
 			move[1].ResetToBeginning();
 			move[1].PlayForward();
-			ShopMainController._move[0].ResetToBeginning();
-			ShopMainController._move[0].PlayForward();
+			if (ShopMainController._move != null && ShopMainController._move[0] != null)
+			{
+				ShopMainController._move[0].ResetToBeginning();
+				ShopMainController._move[0].PlayForward();
+			}
 		}
 	}
 }
