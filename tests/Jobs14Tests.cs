@@ -191,6 +191,9 @@ namespace Tests
             Assert.Contains("button buttonClose", screens[9]);
             Assert.Single(Labels(screens[11], "ItemName"));
             Assert.Contains("Magic Box reward", log);
+
+            List<string[]> fromFriends = Play(HostProcess.AfterTutorial(), new[] { "tap btnClose", "tap btnFriends", "tap btnCoins", "tap btnHome" });
+            Assert.Contains("button btnPlay", fromFriends[4]);
         }
 
         [Fact]
