@@ -116,6 +116,14 @@ public class BonusManager : MonoBehaviour
 		GameManager.OnRestart += ResetMagicBox;
 		GameManager.OnRespawn += ClearBonusStack;
 
+		UpdateBonusPrices();
+	}
+
+	/// <summary>
+	/// Sets the pre-start bonus prices from the settings; a settings download calls it again.
+	/// </summary>
+	public void UpdateBonusPrices()
+	{
 		foreach (var item in BoostList)
 		{
 			var bonus = item;

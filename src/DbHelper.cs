@@ -220,6 +220,7 @@ public class DbHelper : MonoBehaviour
                 UpdateGameSettingsInDb();
                 PlayerController.sharedInstance.UpdateGameSettings();
                 DailySettings.LoadSettings();
+                BonusManager.shared.UpdateBonusPrices();
                      
                     
             }
@@ -994,24 +995,31 @@ public class DbHelper : MonoBehaviour
     /// </summary>
     public static void SetGameAndPlayerSettings(string key, object value, Tables table = Tables.PlayerSettings)
     {
-        _bigBigQuery.Add(Tuple.Create(table.ToString(), key, Convert.ToString(value)));
+        lock (_bigBigQuery)
+        {
+            _bigBigQuery.Add(Tuple.Create(table.ToString(), key, Convert.ToString(value)));
+        }
     }
 
     /// <summary>
     /// Exact duplicate triples are merged. Two different values for the same key are both executed
     /// in queue order, so the value queued last wins. Keys that have no row are silently skipped
-    /// because this uses UPDATE.
+    /// because this uses UPDATE. The queue is locked while it is saved, as saves also run on
+    /// background threads.
     /// </summary>
     public static void SaveInDb()
     {
-        var listToRemoveDuplicate = _bigBigQuery.Distinct().ToList();
-
-        foreach (var query in listToRemoveDuplicate)
+        lock (_bigBigQuery)
         {
-            Connection.Execute("UPDATE " + query.Item1 + " SET Value = ? WHERE Key = ?", query.Item3, query.Item2);
-        }
+            var listToRemoveDuplicate = _bigBigQuery.Distinct().ToList();
 
-        _bigBigQuery.Clear();
+            foreach (var query in listToRemoveDuplicate)
+            {
+                Connection.Execute("UPDATE " + query.Item1 + " SET Value = ? WHERE Key = ?", query.Item3, query.Item2);
+            }
+
+            _bigBigQuery.Clear();
+        }
     }
 
     public static void CleanMissionState()

@@ -355,6 +355,15 @@ public class PlayerState {
 		}
 	}
 
+	/// <summary>
+	/// The stored level, without the run's AdditionalMultipler: the level that missions raise and
+	/// scale with.
+	/// </summary>
+	public int PlayerLevel
+	{
+		get { return PlayerMultiplier - AdditionalMultipler; }
+	}
+
 	public int PlayerLives
 	{
 		// Convert.ToInt32 throws on a non-numeric string, so the stored value must be numeric.

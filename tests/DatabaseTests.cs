@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using Assets.Sources.Managers.Models;
 using UnityEngine;
 using Xunit;
@@ -76,6 +77,28 @@ namespace Tests
 
             Assert.Equal("3", DbHelper.GetGameAndPlayerSettings("k_PlayerLevel"));
             Assert.Equal(0, DbHelper.Connection.ExecuteScalar<int>("SELECT count(*) FROM PlayerSettings WHERE Key = 'no_such_key'"));
+        }
+
+        [Fact]
+        public void SettingsQueuedOnAnotherThreadWhileSavesRunAreNeitherLostNorInTheSavesWay()
+        {
+            Device.NewDatabase();
+            Task queue = Task.Run(() =>
+            {
+                for (int i = 0; i < 200000; i++)
+                {
+                    DbHelper.SetGameAndPlayerSettings("k_PlayerLevel", 2);
+                }
+                DbHelper.SetGameAndPlayerSettings("k_PlayerLevel", 3);
+            });
+            while (!queue.IsCompleted)
+            {
+                DbHelper.SaveInDb();
+            }
+            queue.Wait();
+            DbHelper.SaveInDb();
+
+            Assert.Equal("3", DbHelper.GetGameAndPlayerSettings("k_PlayerLevel"));
         }
     }
 }

@@ -106,11 +106,10 @@ namespace Tests
             Assert.Equal("1", Db(data, "SELECT Value FROM GameSetting WHERE Key = ?", "SettingVersion"));
             Assert.DoesNotContain("Setting Update From Server", offlineLog);
 
-            // The boosters' prices are taken when the game scene starts, before the download ends: the new
-            // one shows from the next start on.
             List<string[]> online = null;
             string onlineLog = LogOf(data, () => online = Play(data, Shop, WithSettingsServer));
             Assert.Equal("250", LabelAfter(online, Magnet, "labelPriceCoin"));
+            Assert.Equal("750", LabelAfter(online, DoubleCoin, "labelPrice"));
             Assert.Equal("2", Db(data, "SELECT Value FROM GameSetting WHERE Key = ?", "SettingVersion"));
             Assert.Contains("Flurry: LogEvent Setting Update From Server", onlineLog);
             Assert.DoesNotContain("Exception", onlineLog);

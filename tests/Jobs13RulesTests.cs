@@ -97,6 +97,28 @@ namespace Tests
         }
 
         [Fact]
+        public void TargetsAndSkipPricesFollowTheStoredLevelNotTheRunsBonus()
+        {
+            Device.NewDataFolder();
+            Multiplier(1);
+            DataManager.playerState.AdditionalMultipler = 5;
+            Assert.Equal(100f, Balanced(50, 100, 5000, 100, 10).GetCompleteMissionValue());
+            Assert.Equal(30, Balanced(1, 1, 10, 100, 10).GetCurrentMissionSkipPrice());
+        }
+
+        [Fact]
+        public void ALevelUpWhileARunsBonusIsOnRaisesTheStoredLevelByOne()
+        {
+            Missions missions = StartMissions(2);
+            DataManager.playerState.AdditionalMultipler = 2;
+            missions.UpdateDisabledMissionList();
+            Assert.Equal(9, missions.Disabled.Count);
+
+            CompleteAndPlay(missions, 3);
+            Assert.Equal(3, PlayerPrefs.GetInt(PlayerPrefKeys.playerLevel));
+        }
+
+        [Fact]
         public void EachLevelNeedsOneCompletionMoreAndUnlocksTheMissionsOfItsLevel()
         {
             Missions missions = StartMissions(2);

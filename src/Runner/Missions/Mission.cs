@@ -4,7 +4,7 @@ using System;
 namespace Runner.Missions
 {
     /// <summary>
-    /// Base for regular missions. The target and skip price scale with PlayerMultiplier, with a
+    /// Base for regular missions. The target and skip price scale with PlayerLevel, with a
     /// cooldown and saved progress. Subclasses subscribe to events in OnEnableMission and
     /// unsubscribe in OnComplete.
     /// </summary>
@@ -318,7 +318,7 @@ namespace Runner.Missions
         {
             // Target = min(coefficient * (multiplier - 1) + offset, max). With coefficient 50,
             // multiplier 3 and offset 100, the target is 200.
-            float val = (Mathf.Min((missionCoefficient * (DataManager.playerState.PlayerMultiplier - 1) + (float)missionOffset), (float)missionMaxValue));
+            float val = (Mathf.Min((missionCoefficient * (DataManager.playerState.PlayerLevel - 1) + (float)missionOffset), (float)missionMaxValue));
             // Targets above 100 go through HelpScripts.RoundToDecimal. Targets at or below 100 are
             // truncated, so 7.9 becomes 7.
             if (val > 100)
@@ -379,7 +379,7 @@ namespace Runner.Missions
             }
             // With multiplier 3, skip price 100 and offset 10, the value is 210, which is rounded
             // and then tripled. With multiplier 1, the value is 10, giving 30.
-            float val = ((DataManager.playerState.PlayerMultiplier - 1) * missionSkipPrice + missionOffsetPrice);
+            float val = ((DataManager.playerState.PlayerLevel - 1) * missionSkipPrice + missionOffsetPrice);
             if (val > 100)
             {
                 currentMissionCost = (int)HelpScripts.RoundToDecimal(val) * PriceScaler;

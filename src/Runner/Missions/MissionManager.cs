@@ -663,14 +663,14 @@ namespace Runner.Missions
                 // the overall count.
                 completeMissionCountToNextPlayerLevel++;
                 currentCompleteMissionCount = 0;
-                DataManager.playerState.PlayerMultiplier++;
+                DataManager.playerState.PlayerMultiplier = DataManager.playerState.PlayerLevel + 1;
 
                 // Each milestone fires once, because the multiplier only rises by one step at a
                 // time here.
-                if (DataManager.playerState.PlayerMultiplier == 2)
+                if (DataManager.playerState.PlayerLevel == 2)
                     QueueManager.AsyncCallRatePopUp();
 
-                if (DataManager.playerState.PlayerMultiplier == 3)
+                if (DataManager.playerState.PlayerLevel == 3)
                 {
                     AppsFlyer.trackEvent("Multiplier 3 lvl", "♘");
                     MATSDK.MATBinding.MeasureEvent("Multiplier 3 lvl");
@@ -678,7 +678,7 @@ namespace Runner.Missions
 
                 LvlUp = true;
                 Stats.Statistics.CustomEventWithParametrs(Stats.Events.IncLvlMultiplay, new Dictionary<string,
-                    string>(1) {{"Multiplier LvL", DataManager.playerState.PlayerMultiplier.ToString()}});
+                    string>(1) {{"Multiplier LvL", DataManager.playerState.PlayerLevel.ToString()}});
 
                 // A higher multiplier unlocks the missions whose level it now reaches.
                 UpdateDisabledMissionList();
@@ -765,7 +765,7 @@ namespace Runner.Missions
             for (var i = 0; i < disableMission.Count; i++)
             {
                 Mission m = disableMission[i];
-                if (m.GetMissionLevel() <= DataManager.playerState.PlayerMultiplier)
+                if (m.GetMissionLevel() <= DataManager.playerState.PlayerLevel)
                 {
                     disableMission.RemoveAt(i--);
                     enableMission.Add(m);
