@@ -50,7 +50,7 @@ namespace Host
             {
                 Slides(v.tweenSprite, -124f, Width);
                 Pack<DealsItem>(v.dealGrid, "deal_starter");
-                Pack<DealItem>(v.dealGrid, "deal_big");
+                Pack<DealsItem>(v.dealGrid, "deal_big");
                 DoubleCoinsItem doubleCoins = Item<DoubleCoinsItem>(v, "DoubleCoinsItem", "btnBuy");
                 doubleCoins.btnBuy = v.btnDoubleCoins;
                 Under(doubleCoins, v.btnDoubleCoins);

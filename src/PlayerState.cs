@@ -867,7 +867,7 @@ public class PlayerState {
 	public int RescurationPurchasePrice {
 		get {
 			if (mRescurationPurchasePrice > 1) {
-				// The price grows with each stored step: 1, 2, 4, 6 for values 1, 2, 3, 4; a
+				// The price doubles with each stored step: 1, 2, 4, 6 for values 1, 2, 3, 4; a
 				// value of 0 returns 0.
 				return 2 * (mRescurationPurchasePrice - 1);
 			} else {
@@ -877,13 +877,6 @@ public class PlayerState {
 		set {
 			mRescurationPurchasePrice = value;
 		}
-	}
-
-	/// <summary>
-	/// The next revive of the run costs one step more.
-	/// </summary>
-	public void IncreaseRescurationPurchasePrice() {
-		mRescurationPurchasePrice++;
 	}
 
 	public bool DecreaseKeyCount(int decreaseValue)

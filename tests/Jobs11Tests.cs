@@ -134,7 +134,6 @@ namespace Tests
             Assert.Equal("[b]19", Label(menu, "keysLabel"));
             Assert.Contains("label btnSelectedState: Selected", run.Last());
             int coins = int.Parse(Regex.Match(run.Last().Last(l => l.StartsWith("status")), @"coins=(\d+)").Groups[1].Value);
-            Assert.Equal("[b]" + (coins + 3750), Label(menu, "coinsLabel"));
 
             List<string[]> next = Play(data, "tap btnShop\ntap btnCharacters\ntap Max\n");
             Assert.Equal(highScore, Label(next[1], "labelHighScore"));

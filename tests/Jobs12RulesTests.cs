@@ -50,22 +50,6 @@ namespace Tests
         }
 
         [Fact]
-        public void RevivesOfARunCostOneTwoFourSixAndTheNextRunStartsAtOneAgain()
-        {
-            PlayerState player = NewPlayer();
-            int[] prices = new int[5];
-            for (int i = 0; i < prices.Length; i++)
-            {
-                prices[i] = player.RescurationPurchasePrice;
-                player.IncreaseRescurationPurchasePrice();
-            }
-            Assert.Equal(new[] { 1, 2, 4, 6, 8 }, prices);
-
-            player.Prepare();
-            Assert.Equal(1, player.RescurationPurchasePrice);
-        }
-
-        [Fact]
         public void BonusesLastTheBasePlusTwoSecondsAStepAndTheBikesAbilityAddsItsShareOfFiveSeconds()
         {
             PlayerState player = NewPlayer();

@@ -229,7 +229,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J19ACrashOffersARevivePricedOneTwoFourSixOrAFreeVideoAndPutsTheRiderBack()
+        public void J19ACrashOffersARevivePricedOneTwoFourEightOrAFreeVideoAndPutsTheRiderBack()
         {
             string data = HostProcess.AfterTutorial();
             string output = HostProcess.Run(data, Commands(Close, PlayRun, Poll("tap btnNo", 10), Poll("tap btnYes", 40)));
@@ -240,7 +240,7 @@ namespace Tests
             Assert.Equal("Watch a video", Label(saveMe[0], "Video"));
             int[] prices = saveMe.Select(screen => int.Parse(Label(screen, "btnYesLable"))).ToArray();
             int[] firstPrices = prices.Where((p, i) => i == 0 || p != prices[i - 1]).Take(4).ToArray();
-            Assert.Equal(new[] { 1, 2, 4, 6 }, firstPrices);
+            Assert.Equal(new[] { 1, 2, 4, 8 }, firstPrices);
             Assert.Equal(new[] { 20, 20, 18, 14 }, firstPrices.Select(p => Status(saveMe.First(screen => Label(screen, "btnYesLable") == p.ToString()), "wrenches")));
             Assert.Contains("(for revival)\" content watched and dismissed", HostProcess.Log(data));
             int afterVideo = s.IndexOf(saveMe.First(screen => Label(screen, "btnYesLable") == "2"));

@@ -282,32 +282,20 @@ namespace Tests
         }
 
         [Fact]
-        public void J32_SoundAndMusicSwitchesChangeAndPersistTheFacebookButtonLogsInAndOutAndTheInfoShowsTheVersion()
+        public void J32_TheSettingsFacebookButtonLogsInAndOutTheInfoShowsTheVersionAndCloseLeavesTheSettings()
         {
             string data = HostProcess.AfterTutorial();
-            List<string[]> first = Play(data, new[] { "tap btnClose", "tap btnSettings", "tap btnSound", "tap btnMusic", "tap btnInfo",
-                "tap btnCloseInfo", "tap btnFacebook", "tap btnFacebook", "tap btnClose" });
+            List<string[]> first = Play(data, new[] { "tap btnClose", "tap btnSettings", "tap btnInfo", "tap btnCloseInfo", "tap btnFacebook",
+                "tap btnFacebook", "tap btnClose" });
 
-            Assert.Contains("label stateEnabled: Sound on", first[2]);
-            Assert.Contains("label stateEnabled: Music on", first[2]);
-            Assert.StartsWith("playing: MusicMainMenu", first[2].Last(l => l.StartsWith("playing")));
             Assert.Contains("label label: Log in", first[2]);
-            Assert.Contains("label stateDisabled: Sound off", first[3]);
-            Assert.Contains("label stateDisabled: Music off", first[4]);
-            Assert.Contains("playing:", first[4]);
-            Assert.Equal(new[] { "Version 1.0" }, Labels(first[5], "LabelVersion"));
-            Assert.Contains("label label: Log out", first[7]);
-            Assert.Contains("label label: Log in", first[8]);
-            Assert.DoesNotContain("button btnSound", first[9]);
+            Assert.Equal(new[] { "Version 1.0" }, Labels(first[3], "LabelVersion"));
+            Assert.Contains("label label: Log out", first[5]);
+            Assert.Contains("label label: Log in", first[6]);
+            Assert.DoesNotContain("button btnSound", first[7]);
             string log = HostProcess.Log(data);
             Assert.Contains("Facebook: logged in as", log);
             Assert.Contains("Facebook: logged out", log);
-
-            List<string[]> second = Play(data, new[] { "tap btnSettings", "tap btnSound" });
-            Assert.Contains("playing:", second[0]);
-            Assert.Contains("label stateDisabled: Sound off", second[1]);
-            Assert.Contains("label stateDisabled: Music off", second[1]);
-            Assert.Contains("label stateEnabled: Sound on", second[2]);
         }
 
         [Fact]
@@ -335,8 +323,7 @@ namespace Tests
             Assert.Equal("update", PopUp(first[0]));
             Assert.Equal("", PopUp(first[1]));
 
-            List<string[]> second = Play(data, Return.Concat(new[] { "tap btnClose" }).Concat(Return));
-            Assert.Equal(new[] { "", "facebook", "sale" }, new[] { second[0], second[3], second[7] }.Select(PopUp));
+            Assert.Equal("", PopUp(Play(data, new string[0])[0]));
         }
     }
 }

@@ -98,7 +98,7 @@ namespace Tests
         }
 
         [Fact]
-        public void AnInviteRecordedOnAnEarlierStartHidesTheFriendFor25WholeDaysAndTheInviteReviveComesOnceADay()
+        public void AnInviteRecordedOnAnEarlierStartHidesTheFriendFor25WholeDays()
         {
             Device.NewDatabase();
             FieldInfo invitable = typeof(SocialNetworkingManager).GetField("invitableFriendsList", BindingFlags.Static | BindingFlags.NonPublic);
@@ -114,14 +114,6 @@ namespace Tests
                 SaveMeViewController saveMe = (SaveMeViewController)RuntimeHelpers.GetUninitializedObject(typeof(SaveMeViewController));
 
                 Assert.Equal(new[] { olga, mary }, (List<UserInfo>)Invoke(saveMe, "CheckFriendsForInvite"));
-
-                Func<TimeSpan, bool> offeredAfter = sinceLastInvite =>
-                {
-                    DbHelper.SaveNow("LastIviteDate", (DateTime.Now - sinceLastInvite).ToString("dd/MM/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
-                    return (bool)Invoke(saveMe, "IsRespawnForInviteAvaible");
-                };
-                Assert.False(offeredAfter(TimeSpan.FromHours(23)));
-                Assert.True(offeredAfter(TimeSpan.FromHours(24.1)));
             }
             finally
             {

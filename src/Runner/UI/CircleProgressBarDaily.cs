@@ -1,15 +1,18 @@
 using UnityEngine;
 
-/// <summary>
-/// The HUD circle of the daily mission: the fill is the part of the ride done, the label the
-/// distance ridden so far.
-/// </summary>
-public class CircleProgressBarDaily : CircleProgressBar
+namespace Runner.UI
 {
-    public UILabel labelValue;
-
-    public void setText(float value)
+    /// <summary>
+    /// The HUD circle of the daily mission: the fill is the part of the ride done, the label the
+    /// distance ridden so far.
+    /// </summary>
+    public class CircleProgressBarDaily : CircleProgressBar
     {
-        labelValue.text = ((int)value).ToString();
+        public UILabel labelValue;
+
+        public void setText(float value)
+        {
+            labelValue.text = ((int)value).ToString();
+        }
     }
 }

@@ -97,8 +97,6 @@ using Social.CalvevelFacebook;
 			
                 if (itemBase is DealsItem)
                     (itemBase as DealsItem).Init(Settings.settings.RewardSettings.Find(x => x.InAppId == itemBase.InAppID));
-                if (itemBase is DealItem)
-                    (itemBase as DealItem).Init(Settings.settings.RewardSettings.Find(x => x.InAppId == itemBase.InAppID));
 			
                 IAPProduct productKey;
                 // Products are keyed by the bundle-qualified id, not the bare InAppID.

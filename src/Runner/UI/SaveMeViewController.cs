@@ -150,13 +150,13 @@ namespace Runner.UI
         }
 
         /// <summary>
-        /// Returns the old price and raises the stored step: 1 is returned and the next price is 2.
+        /// Post-increment: returns the old price. For example, 1 is returned and the stored price
+        /// becomes 2.
         /// </summary>
         public int IncreasemRescurationPurchasePrice()
         {
 
-            int answ = DataManager.playerState.RescurationPurchasePrice;
-            DataManager.playerState.IncreaseRescurationPurchasePrice();
+            int answ = DataManager.playerState.RescurationPurchasePrice++;
             return answ;
         }
 

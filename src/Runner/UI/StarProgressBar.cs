@@ -1,53 +1,56 @@
 using Runner.UI;
 using UnityEngine;
 
-/// <summary>
-/// A row of stars (child Star objects, in order) showing an upgrade grade: the first grade stars
-/// are lit. A star lit by a purchase pops through its scale tween.
-/// </summary>
-public class StarProgressBar : MonoBehaviour
+namespace Runner.UI
 {
     /// <summary>
-    /// The x the bar sits at when something stands beside it; taken from the prefab's position.
+    /// A row of stars (child Star objects, in order) showing an upgrade grade: the first grade stars
+    /// are lit. A star lit by a purchase pops through its scale tween.
     /// </summary>
-    [HideInInspector]
-    public float defaultProgressBarPositionX;
-
-    private Star[] stars;
-    private Transform mTransform;
-
-    public Transform cachedTransform
+    public class StarProgressBar : MonoBehaviour
     {
-        get
+        /// <summary>
+        /// The x the bar sits at when something stands beside it; taken from the prefab's position.
+        /// </summary>
+        [HideInInspector]
+        public float defaultProgressBarPositionX;
+
+        private Star[] stars;
+        private Transform mTransform;
+
+        public Transform cachedTransform
         {
-            if (mTransform == null)
-                mTransform = transform;
-            return mTransform;
+            get
+            {
+                if (mTransform == null)
+                    mTransform = transform;
+                return mTransform;
+            }
         }
-    }
 
-    void Awake()
-    {
-        defaultProgressBarPositionX = cachedTransform.localPosition.x;
-    }
-
-    public void SetProgress(int grade, bool afterPurchase)
-    {
-        if (stars == null)
-            stars = GetComponentsInChildren<Star>(true);
-        for (int i = 0; i < stars.Length; i++)
+        void Awake()
         {
-            stars[i].sprite.enabled = i < grade;
+            defaultProgressBarPositionX = cachedTransform.localPosition.x;
         }
-        if (afterPurchase && grade > 0 && grade <= stars.Length)
-        {
-            stars[grade - 1].tweenScale.ResetToBeginning();
-            stars[grade - 1].tweenScale.PlayForward();
-        }
-    }
 
-    public void SetVisibleState(bool isVisible)
-    {
-        gameObject.SetActive(isVisible);
+        public void SetProgress(int grade, bool afterPurchase)
+        {
+            if (stars == null)
+                stars = GetComponentsInChildren<Star>(true);
+            for (int i = 0; i < stars.Length; i++)
+            {
+                stars[i].sprite.enabled = i < grade;
+            }
+            if (afterPurchase && grade > 0 && grade <= stars.Length)
+            {
+                stars[grade - 1].tweenScale.ResetToBeginning();
+                stars[grade - 1].tweenScale.PlayForward();
+            }
+        }
+
+        public void SetVisibleState(bool isVisible)
+        {
+            gameObject.SetActive(isVisible);
+        }
     }
 }

@@ -1,77 +1,80 @@
 using AnimationOrTween;
 using UnityEngine;
 
-/// <summary>
-/// Plays every tween under this object (its own and its children's) together, as one tween.
-/// </summary>
-public class TweenAllAtOnce : MonoBehaviour
+namespace Runner.UI
 {
-    private UITweener[] mTweens;
-    private float mDuration;
-
     /// <summary>
-    /// The way the group was last played.
+    /// Plays every tween under this object (its own and its children's) together, as one tween.
     /// </summary>
-    public Direction directionAtOnce { get; private set; }
-
-    private UITweener[] tweens
+    public class TweenAllAtOnce : MonoBehaviour
     {
-        get
-        {
-            if (mTweens == null)
-                mTweens = GetComponentsInChildren<UITweener>(true);
-            return mTweens;
-        }
-    }
+        private UITweener[] mTweens;
+        private float mDuration;
 
-    /// <summary>
-    /// How far the group has played: 0 before it first plays forward and after it has played
-    /// back, 1 once it has fully played forward.
-    /// </summary>
-    public float tweenFactor
-    {
-        get
+        /// <summary>
+        /// The way the group was last played.
+        /// </summary>
+        public Direction directionAtOnce { get; private set; }
+
+        private UITweener[] tweens
         {
-            float factor = 0f;
-            foreach (UITweener tween in tweens)
+            get
             {
-                factor = Mathf.Max(factor, tween.tweenFactor);
-            }
-            return factor;
-        }
-    }
-
-    /// <summary>
-    /// Setting it gives every tween of the group that duration.
-    /// </summary>
-    public float duration
-    {
-        get { return mDuration; }
-        set
-        {
-            mDuration = value;
-            foreach (UITweener tween in tweens)
-            {
-                tween.duration = value;
+                if (mTweens == null)
+                    mTweens = GetComponentsInChildren<UITweener>(true);
+                return mTweens;
             }
         }
-    }
 
-    public void PlayForward()
-    {
-        directionAtOnce = Direction.Forward;
-        foreach (UITweener tween in tweens)
+        /// <summary>
+        /// How far the group has played: 0 before it first plays forward and after it has played
+        /// back, 1 once it has fully played forward.
+        /// </summary>
+        public float tweenFactor
         {
-            tween.PlayForward();
+            get
+            {
+                float factor = 0f;
+                foreach (UITweener tween in tweens)
+                {
+                    factor = Mathf.Max(factor, tween.tweenFactor);
+                }
+                return factor;
+            }
         }
-    }
 
-    public void PlayReverse()
-    {
-        directionAtOnce = Direction.Reverse;
-        foreach (UITweener tween in tweens)
+        /// <summary>
+        /// Setting it gives every tween of the group that duration.
+        /// </summary>
+        public float duration
         {
-            tween.PlayReverse();
+            get { return mDuration; }
+            set
+            {
+                mDuration = value;
+                foreach (UITweener tween in tweens)
+                {
+                    tween.duration = value;
+                }
+            }
+        }
+
+        public void PlayForward()
+        {
+            directionAtOnce = Direction.Forward;
+            foreach (UITweener tween in tweens)
+            {
+                tween.PlayForward();
+            }
+        }
+
+        public void PlayReverse()
+        {
+            directionAtOnce = Direction.Reverse;
+            foreach (UITweener tween in tweens)
+            {
+                tween.PlayReverse();
+            }
         }
     }
 }
