@@ -70,13 +70,6 @@ public static class BillingStore
         answersForTests.Enqueue(answer);
     }
 
-    /// <summary>Tests only: forgets queued answers and owned products.</summary>
-    public static void ResetForTests()
-    {
-        answersForTests.Clear();
-        owned.Clear();
-    }
-
     static void Purchase(string productId, bool nonConsumable, Action<BillingAnswer> onAnswered)
     {
         Debug.Log("Billing: purchase of " + productId + " asked");

@@ -72,8 +72,6 @@ public class UIButtonColor : MonoBehaviour
     public enum State
     {
         Normal,
-        Hover,
-        Pressed,
         Disabled
     }
 

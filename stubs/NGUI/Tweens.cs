@@ -34,11 +34,6 @@ public abstract class UITweener : MonoBehaviour
         set { factor = Mathf.Clamp01(value); }
     }
 
-    public AnimationOrTween.Direction direction
-    {
-        get { return reverse ? AnimationOrTween.Direction.Reverse : AnimationOrTween.Direction.Forward; }
-    }
-
     public void AddOnFinished(EventDelegate del)
     {
         onFinished.Add(del);

@@ -23,11 +23,6 @@ public abstract class UIRect : MonoBehaviour
     {
         get { return transform; }
     }
-
-    public GameObject cachedGameObject
-    {
-        get { return gameObject; }
-    }
 }
 
 public class UIWidget : UIRect
@@ -47,18 +42,6 @@ public class UIWidget : UIRect
         set { color.a = value; }
     }
 
-    public int width
-    {
-        get { return mWidth; }
-        set { SetDimensions(value, mHeight); }
-    }
-
-    public int height
-    {
-        get { return mHeight; }
-        set { SetDimensions(mWidth, value); }
-    }
-
     /// <summary>The widget's rectangle in its local space (left, bottom, right, top), centred on its
     /// position.</summary>
     public Vector4 drawingDimensions
@@ -72,20 +55,6 @@ public class UIWidget : UIRect
     {
         Vector3 pos = cachedTransform.localPosition;
         cachedTransform.localPosition = new Vector3(Mathf.Round(pos.x), Mathf.Round(pos.y), Mathf.Round(pos.z));
-    }
-
-    void SetDimensions(int w, int h)
-    {
-        if (w == mWidth && h == mHeight)
-        {
-            return;
-        }
-        mWidth = w;
-        mHeight = h;
-        if (onChange != null)
-        {
-            onChange();
-        }
     }
 }
 

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's animation (legacy Animation, Animator): nothing is animated; each keeps
-// the clips, state name, parameters and play state the scripts set and read back. A state's normalized
+// the clips, state name and parameters the scripts set and read back. A state's normalized
 // time grows with the time since it was entered, one unit per clip length (1 s when the length is unknown).
 using System;
 using System.Collections.Generic;
@@ -8,18 +8,13 @@ namespace UnityEngine
 {
     public enum WrapMode
     {
-        Default = 0,
-        Once = 1,
-        Loop = 2,
-        PingPong = 4,
-        ClampForever = 8
+        Once = 1
     }
 
     public class AnimationClip : Object
     {
         /// <summary>Host only: set when the clip is made.</summary>
         public float length = 1f;
-        public WrapMode wrapMode;
     }
 
     public class AnimationState
@@ -27,8 +22,6 @@ namespace UnityEngine
         public string name;
         public AnimationClip clip;
         public float speed = 1f;
-        public float time;
-        public WrapMode wrapMode;
 
         public float length
         {
@@ -39,12 +32,9 @@ namespace UnityEngine
     public class Animation : Behaviour
     {
         Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
-        float playStarted;
 
         public AnimationClip clip;
         public bool playAutomatically = true;
-        public WrapMode wrapMode;
-        public string playing { get; private set; }
 
         public AnimationState this[string name]
         {
@@ -67,33 +57,11 @@ namespace UnityEngine
             {
                 return false;
             }
-            playing = animation;
-            playStarted = Time.time;
             return true;
-        }
-
-        public bool Play()
-        {
-            return clip != null && Play(clip.name);
         }
 
         public void Stop()
         {
-            playing = null;
-        }
-
-        public bool isPlaying
-        {
-            get
-            {
-                AnimationState state = playing == null ? null : this[playing];
-                return state != null && (Time.time - playStarted) * Math.Abs(state.speed) < state.length;
-            }
-        }
-
-        public bool IsPlaying(string name)
-        {
-            return playing == name && isPlaying;
         }
 
         internal override void OnCloned()
@@ -113,8 +81,6 @@ namespace UnityEngine
 
     public enum AvatarIKGoal
     {
-        LeftFoot,
-        RightFoot,
         LeftHand,
         RightHand
     }
@@ -133,11 +99,6 @@ namespace UnityEngine
         {
             get { return normalized; }
         }
-
-        public int shortNameHash
-        {
-            get { return Animator.StringToHash(stateName ?? ""); }
-        }
     }
 
     public class Animator : Behaviour
@@ -150,7 +111,6 @@ namespace UnityEngine
         RuntimeAnimatorController controller;
 
         public float speed = 1f;
-        public bool applyRootMotion;
 
         public RuntimeAnimatorController runtimeAnimatorController
         {
@@ -160,11 +120,6 @@ namespace UnityEngine
                 controller = value;
                 stateName = null;
             }
-        }
-
-        public string CurrentStateName
-        {
-            get { return stateName; }
         }
 
         public static int StringToHash(string name)
@@ -205,28 +160,6 @@ namespace UnityEngine
         }
 
         public void SetBool(string name, bool value) { parameters[name] = value; }
-        public void SetFloat(string name, float value) { parameters[name] = value; }
-        public void SetInteger(string name, int value) { parameters[name] = value; }
-        public void SetTrigger(string name) { parameters[name] = true; }
-        public void ResetTrigger(string name) { parameters[name] = false; }
-
-        public bool GetBool(string name)
-        {
-            object v;
-            return parameters.TryGetValue(name, out v) && v is bool && (bool)v;
-        }
-
-        public float GetFloat(string name)
-        {
-            object v;
-            return parameters.TryGetValue(name, out v) && v is float ? (float)v : 0f;
-        }
-
-        public int GetInteger(string name)
-        {
-            object v;
-            return parameters.TryGetValue(name, out v) && v is int ? (int)v : 0;
-        }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
@@ -237,8 +170,6 @@ namespace UnityEngine
         public void SetIKPositionWeight(AvatarIKGoal goal, float value) { }
         public void SetIKRotation(AvatarIKGoal goal, Quaternion goalRotation) { }
         public void SetIKRotationWeight(AvatarIKGoal goal, float value) { }
-        public void SetLookAtPosition(Vector3 lookAtPosition) { }
-        public void SetLookAtWeight(float weight) { }
 
         internal override void OnCloned()
         {

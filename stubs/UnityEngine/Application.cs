@@ -11,10 +11,6 @@ namespace UnityEngine
 {
     public enum RuntimePlatform
     {
-        OSXEditor = 0,
-        OSXPlayer = 1,
-        WindowsPlayer = 2,
-        WindowsEditor = 7,
         IPhonePlayer = 8,
         Android = 11,
         LinuxPlayer = 13
@@ -47,19 +43,9 @@ namespace UnityEngine
         public static int targetFrameRate = -1;
         public static string loadedLevelName { get; internal set; }
 
-        public static bool isEditor
-        {
-            get { return false; }
-        }
-
         public static AsyncOperation LoadLevelAsync(string levelName)
         {
             return Engine.LoadSceneAsync(levelName);
-        }
-
-        public static void LoadLevel(string levelName)
-        {
-            Engine.LoadScene(levelName);
         }
 
         /// <summary>The device would open the address in its browser; the stand-in logs it.</summary>
@@ -79,8 +65,6 @@ namespace UnityEngine
     {
         public static int width = 1280;
         public static int height = 720;
-        public static float dpi = 320;
-        public static int sleepTimeout;
     }
 
     public static class SystemInfo
@@ -98,9 +82,6 @@ namespace UnityEngine
                 return File.ReadAllText(path);
             }
         }
-
-        public static string deviceModel = "stand-in device";
-        public static string operatingSystem = Environment.OSVersion.ToString();
     }
 
     /// <summary>Key/value store kept in a file under persistentDataPath, written on Save and on quit.</summary>
@@ -177,27 +158,6 @@ namespace UnityEngine
             return Values.TryGetValue(key, out s) && float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out v) ? v : defaultValue;
         }
 
-        public static void SetString(string key, string value)
-        {
-            Values[key] = value;
-        }
-
-        public static string GetString(string key)
-        {
-            return GetString(key, "");
-        }
-
-        public static string GetString(string key, string defaultValue)
-        {
-            string s;
-            return Values.TryGetValue(key, out s) ? s : defaultValue;
-        }
-
-        public static void DeleteKey(string key)
-        {
-            Values.Remove(key);
-        }
-
         public static void DeleteAll()
         {
             Values.Clear();
@@ -213,15 +173,6 @@ namespace UnityEngine
             File.WriteAllLines(FilePath, values.OrderBy(p => p.Key, StringComparer.Ordinal)
                 .Select(p => Uri.EscapeDataString(p.Key) + "\t" + Uri.EscapeDataString(p.Value)));
         }
-    }
-
-    public enum LogType
-    {
-        Error,
-        Assert,
-        Warning,
-        Log,
-        Exception
     }
 
     public static class Debug
@@ -243,11 +194,6 @@ namespace UnityEngine
             Write("", message);
         }
 
-        public static void LogWarning(object message)
-        {
-            Write("Warning: ", message);
-        }
-
         public static void LogError(object message)
         {
             Write("Error: ", message);
@@ -256,11 +202,6 @@ namespace UnityEngine
         public static void LogException(Exception exception)
         {
             Write("Exception: ", exception);
-        }
-
-        public static void LogFormat(string format, params object[] args)
-        {
-            Write("", string.Format(format, args));
         }
     }
 }

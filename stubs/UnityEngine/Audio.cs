@@ -4,8 +4,6 @@ namespace UnityEngine
 {
     public enum AudioRolloffMode
     {
-        Logarithmic,
-        Linear,
         Custom
     }
 
@@ -15,28 +13,19 @@ namespace UnityEngine
         public float length = 1f;
     }
 
-    public class AudioListener : Behaviour
-    {
-        public static float volume = 1f;
-        public static bool pause;
-    }
-
     public class AudioSource : Behaviour
     {
         float startedAt = float.NegativeInfinity;
         bool paused;
-        float pausedAt;
 
         public AudioClip clip;
         public bool loop;
         public bool playOnAwake = true;
-        public bool mute;
         public float volume = 1f;
         public float pitch = 1f;
         public float dopplerLevel = 1f;
         public float minDistance = 1f;
         public float maxDistance = 500f;
-        public float spatialBlend;
         public AudioRolloffMode rolloffMode;
 
         /// <summary>The clip last played by PlayOneShot (host only reads it).</summary>
@@ -77,25 +66,10 @@ namespace UnityEngine
             if (isPlaying)
             {
                 paused = true;
-                pausedAt = Time.realtimeSinceStartup;
-            }
-        }
-
-        public void UnPause()
-        {
-            if (paused)
-            {
-                paused = false;
-                startedAt += Time.realtimeSinceStartup - pausedAt;
             }
         }
 
         public void PlayOneShot(AudioClip oneShot)
-        {
-            LastOneShot = oneShot;
-        }
-
-        public void PlayOneShot(AudioClip oneShot, float volumeScale)
         {
             LastOneShot = oneShot;
         }

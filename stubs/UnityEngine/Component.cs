@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine (Component, Behaviour, Transform): parts attached to a GameObject and the
 // position/rotation/scale hierarchy with real math.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -31,12 +30,6 @@ namespace UnityEngine
             set { owner.name = value; }
         }
 
-        public string tag
-        {
-            get { return owner.tag; }
-            set { owner.tag = value; }
-        }
-
         /// <summary>The Unity 4 shortcut to the object's collider.</summary>
         public Collider collider
         {
@@ -46,11 +39,6 @@ namespace UnityEngine
         public T GetComponent<T>()
         {
             return owner.GetComponent<T>();
-        }
-
-        public Component GetComponent(Type type)
-        {
-            return owner.GetComponent(type);
         }
 
         public T[] GetComponents<T>()
@@ -83,31 +71,6 @@ namespace UnityEngine
             return owner.GetComponentInParent<T>();
         }
 
-        public T[] GetComponentsInParent<T>()
-        {
-            return owner.GetComponentsInParent<T>();
-        }
-
-        public bool CompareTag(string value)
-        {
-            return owner.tag == value;
-        }
-
-        public void SendMessage(string methodName)
-        {
-            owner.SendMessage(methodName);
-        }
-
-        public void SendMessage(string methodName, object value)
-        {
-            owner.SendMessage(methodName, value);
-        }
-
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
-        {
-            owner.SendMessage(methodName, value, options);
-        }
-
         /// <summary>Called on a clone made by Instantiate, so that a component can give the clone its own
         /// copies of mutable state (engine components only).</summary>
         internal virtual void OnCloned()
@@ -132,16 +95,10 @@ namespace UnityEngine
                 Engine.EnabledChanged(this, value);
             }
         }
-
-        public bool isActiveAndEnabled
-        {
-            get { return enabledValue && gameObject.activeInHierarchy; }
-        }
     }
 
     public enum Space
     {
-        World,
         Self
     }
 
@@ -169,12 +126,6 @@ namespace UnityEngine
         {
             get { return localScaleValue; }
             set { localScaleValue = value; }
-        }
-
-        public Vector3 localEulerAngles
-        {
-            get { return localRotationValue.eulerAngles; }
-            set { localRotationValue = Quaternion.Euler(value); }
         }
 
         public Vector3 lossyScale
@@ -213,16 +164,6 @@ namespace UnityEngine
             get { return rotation * Vector3.forward; }
         }
 
-        public Vector3 right
-        {
-            get { return rotation * Vector3.right; }
-        }
-
-        public Vector3 up
-        {
-            get { return rotation * Vector3.up; }
-        }
-
         public Vector3 TransformPoint(Vector3 local)
         {
             Vector3 p = localRotationValue * Vector3.Scale(local, localScaleValue) + localPositionValue;
@@ -239,16 +180,6 @@ namespace UnityEngine
         static float Div(float a, float b)
         {
             return b == 0 ? 0 : a / b;
-        }
-
-        public Vector3 TransformDirection(Vector3 direction)
-        {
-            return rotation * direction;
-        }
-
-        public Vector3 InverseTransformDirection(Vector3 direction)
-        {
-            return Quaternion.Inverse(rotation) * direction;
         }
 
         public Transform parent
@@ -268,11 +199,6 @@ namespace UnityEngine
                 }
                 return t;
             }
-        }
-
-        public void SetParent(Transform newParent)
-        {
-            SetParent(newParent, true);
         }
 
         public void SetParent(Transform newParent, bool worldPositionStays)
@@ -326,11 +252,6 @@ namespace UnityEngine
             return children[index];
         }
 
-        public int GetSiblingIndex()
-        {
-            return parentTransform == null ? 0 : parentTransform.children.IndexOf(this);
-        }
-
         public void SetAsLastSibling()
         {
             if (parentTransform != null)
@@ -338,38 +259,6 @@ namespace UnityEngine
                 parentTransform.children.Remove(this);
                 parentTransform.children.Add(this);
             }
-        }
-
-        /// <summary>Finds a child by name, or by a path of names separated by '/'.</summary>
-        public Transform Find(string path)
-        {
-            Transform current = this;
-            foreach (string part in path.Split('/'))
-            {
-                current = current.children.Find(c => c.name == part);
-                if (current == null)
-                {
-                    return null;
-                }
-            }
-            return current;
-        }
-
-        public Transform FindChild(string path)
-        {
-            return Find(path);
-        }
-
-        public bool IsChildOf(Transform other)
-        {
-            for (Transform t = this; t != null; t = t.parentTransform)
-            {
-                if (t == other)
-                {
-                    return true;
-                }
-            }
-            return false;
         }
 
         public void Translate(Vector3 translation)
@@ -380,11 +269,6 @@ namespace UnityEngine
         public void Translate(Vector3 translation, Space relativeTo)
         {
             position += relativeTo == Space.Self ? rotation * translation : translation;
-        }
-
-        public void Translate(float x, float y, float z)
-        {
-            Translate(new Vector3(x, y, z));
         }
 
         public void Rotate(Vector3 eulerAngles)
@@ -405,28 +289,9 @@ namespace UnityEngine
             }
         }
 
-        public void Rotate(float x, float y, float z)
-        {
-            Rotate(new Vector3(x, y, z));
-        }
-
         public void Rotate(Vector3 axis, float angle)
         {
             localRotationValue = localRotationValue * Quaternion.AngleAxis(angle, axis);
-        }
-
-        public void LookAt(Vector3 worldPosition)
-        {
-            Vector3 dir = worldPosition - position;
-            if (dir.sqrMagnitude > 0)
-            {
-                rotation = Quaternion.LookRotation(dir);
-            }
-        }
-
-        public void LookAt(Transform target)
-        {
-            LookAt(target.position);
         }
 
         public IEnumerator GetEnumerator()

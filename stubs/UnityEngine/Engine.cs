@@ -203,18 +203,6 @@ namespace UnityEngine
             PlayerPrefs.Save();
         }
 
-        /// <summary>Host only: tells the scripts that the application lost or got the focus.</summary>
-        public static void SendApplicationFocus(bool focus)
-        {
-            foreach (MonoBehaviour mb in behaviours.ToArray())
-            {
-                if (!mb.destroyed)
-                {
-                    Call(mb, "OnApplicationFocus", focus);
-                }
-            }
-        }
-
         /// <summary>Host only: every object of the loaded scenes, in hierarchy order.</summary>
         public static IEnumerable<GameObject> AllSceneObjects(bool includeInactive)
         {
@@ -627,11 +615,6 @@ namespace UnityEngine
             invokes.RemoveAll(i => i.Owner == (object)mb && (method == null || i.Method == method));
         }
 
-        internal static bool IsInvoking(MonoBehaviour mb, string method)
-        {
-            return invokes.Any(i => i.Owner == (object)mb && i.Method == method);
-        }
-
         static void RunInvokes()
         {
             foreach (InvokeEntry entry in invokes.OrderBy(i => i.Due).ToArray())
@@ -673,11 +656,6 @@ namespace UnityEngine
             {
                 destroyQueue.Add(new KeyValuePair<Object, float>(obj, Time.time));
             }
-        }
-
-        internal static void DestroyLater(Object obj, float delay)
-        {
-            destroyQueue.Add(new KeyValuePair<Object, float>(obj, Time.time + delay));
         }
 
         static void FlushDestroyed()

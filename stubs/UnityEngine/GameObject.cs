@@ -12,7 +12,6 @@ namespace UnityEngine
         internal bool activeSelfValue = true;
         internal bool isAsset;
         internal bool keepOnLoad;
-        internal bool awoken;
         Transform transformValue;
 
         public string tag = "Untagged";
@@ -94,11 +93,6 @@ namespace UnityEngine
             {
                 Engine.ActiveChanged(this, isActive);
             }
-        }
-
-        public bool CompareTag(string value)
-        {
-            return tag == value;
         }
 
         public T AddComponent<T>() where T : Component
@@ -215,26 +209,6 @@ namespace UnityEngine
             return default(T);
         }
 
-        public T[] GetComponentsInParent<T>()
-        {
-            List<T> result = new List<T>();
-            for (Transform t = transformValue; t != null; t = t.parentTransform)
-            {
-                result.AddRange(t.gameObject.GetComponents<T>());
-            }
-            return result.ToArray();
-        }
-
-        public void SendMessage(string methodName)
-        {
-            SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        }
-
-        public void SendMessage(string methodName, object value)
-        {
-            SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        }
-
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             bool received = false;
@@ -252,24 +226,9 @@ namespace UnityEngine
             }
         }
 
-        public static GameObject Find(string name)
-        {
-            return Engine.AllSceneObjects(false).FirstOrDefault(g => g.name == name);
-        }
-
         public static GameObject FindGameObjectWithTag(string tag)
         {
             return Engine.AllSceneObjects(false).FirstOrDefault(g => g.tag == tag);
-        }
-
-        public static GameObject FindWithTag(string tag)
-        {
-            return FindGameObjectWithTag(tag);
-        }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            return Engine.AllSceneObjects(false).Where(g => g.tag == tag).ToArray();
         }
     }
 

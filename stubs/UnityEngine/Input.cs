@@ -8,7 +8,6 @@ namespace UnityEngine
     {
         Began,
         Moved,
-        Stationary,
         Ended,
         Canceled
     }
@@ -18,15 +17,12 @@ namespace UnityEngine
         public int fingerId;
         public Vector2 position;
         public TouchPhase phase;
-        public Vector2 deltaPosition;
-        public int tapCount;
     }
 
     public enum KeyCode
     {
         None = 0,
-        Escape = 27,
-        Space = 32
+        Escape = 27
     }
 
     public static class Input
@@ -48,12 +44,6 @@ namespace UnityEngine
             keyUps.Enqueue(key);
         }
 
-        /// <summary>Host only: whether injected input is still waiting for its frames.</summary>
-        public static bool HasPendingInput
-        {
-            get { return touchFrames.Count > 0 || keyUps.Count > 0; }
-        }
-
         internal static void NextFrame()
         {
             current = touchFrames.Count > 0 ? touchFrames.Dequeue() : new Touch[0];
@@ -68,24 +58,9 @@ namespace UnityEngine
             }
         }
 
-        public static int touchCount
-        {
-            get { return touches.Length; }
-        }
-
-        public static Touch GetTouch(int index)
-        {
-            return touches[index];
-        }
-
         public static bool GetKeyUp(KeyCode key)
         {
             return currentKeyUp == key;
-        }
-
-        public static bool GetKeyDown(KeyCode key)
-        {
-            return GetKeyUp(key);
         }
     }
 }

@@ -13,8 +13,6 @@ namespace UnityEngine
         internal Action updateCall, fixedUpdateCall, lateUpdateCall;
         internal bool callsResolved;
 
-        public bool useGUILayout = true;
-
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             return Engine.StartCoroutine(this, routine, null);
@@ -34,11 +32,6 @@ namespace UnityEngine
         public void StopCoroutine(IEnumerator routine)
         {
             Engine.StopCoroutines(this, c => c.Root == routine);
-        }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            Engine.StopCoroutines(this, c => c == routine);
         }
 
         public void StopCoroutine(string methodName)
@@ -61,24 +54,9 @@ namespace UnityEngine
             Engine.AddInvoke(this, methodName, time, repeatRate);
         }
 
-        public void CancelInvoke()
-        {
-            Engine.CancelInvokes(this, null);
-        }
-
         public void CancelInvoke(string methodName)
         {
             Engine.CancelInvokes(this, methodName);
-        }
-
-        public bool IsInvoking(string methodName)
-        {
-            return Engine.IsInvoking(this, methodName);
-        }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
         }
     }
 
@@ -137,7 +115,5 @@ namespace UnityEngine
         {
             get { return progressValue; }
         }
-
-        public bool allowSceneActivation = true;
     }
 }

@@ -74,15 +74,6 @@ namespace UnityEngine
             return Engine.Clone(original, null);
         }
 
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            Object clone = Engine.Clone(original, null);
-            Transform t = clone is GameObject ? ((GameObject)clone).transform : ((Component)clone).transform;
-            t.position = position;
-            t.rotation = rotation;
-            return clone;
-        }
-
         public static T Instantiate<T>(T original) where T : Object
         {
             return (T)Engine.Clone(original, null);
@@ -96,11 +87,6 @@ namespace UnityEngine
         public static void Destroy(Object obj)
         {
             Engine.Destroy(obj, false);
-        }
-
-        public static void Destroy(Object obj, float t)
-        {
-            Engine.DestroyLater(obj, t);
         }
 
         public static void DestroyImmediate(Object obj)

@@ -72,19 +72,9 @@ namespace UnityEngine
         }
     }
 
-    public class CapsuleCollider : BoxCollider
-    {
-    }
-
-    public class MeshCollider : BoxCollider
-    {
-    }
-
     public enum CollisionDetectionMode
     {
-        Discrete,
-        Continuous,
-        ContinuousDynamic
+        Discrete
     }
 
     public class Rigidbody : Component
@@ -92,7 +82,6 @@ namespace UnityEngine
         public float mass = 1;
         public bool isKinematic;
         public bool useGravity = true;
-        public Vector3 velocity;
         public CollisionDetectionMode collisionDetectionMode;
     }
 
@@ -140,16 +129,10 @@ namespace UnityEngine
             }
             return index;
         }
-
-        public static int GetMask(params string[] layerNames)
-        {
-            return layerNames.Aggregate(0, (mask, n) => mask | (1 << NameToLayer(n)));
-        }
     }
 
     public static class Physics
     {
-        public const int DefaultRaycastLayers = ~(1 << 2);
         static HashSet<long> overlapping = new HashSet<long>();
 
         public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance, int layerMask)
@@ -169,11 +152,6 @@ namespace UnityEngine
                 }
             }
             return hits.ToArray();
-        }
-
-        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance)
-        {
-            return RaycastAll(origin, direction, maxDistance, DefaultRaycastLayers);
         }
 
         static List<Collider> AllColliders()

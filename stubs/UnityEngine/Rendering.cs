@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine's rendering side (cameras, renderers, materials, textures, particles,
-// lights). A renderer draws nothing here: each type keeps the state the scripts set and read back.
+// Stand-in for the Unity engine's rendering side (cameras, renderers, materials, textures,
+// particles). A renderer draws nothing here: each type keeps the state the scripts set and read back.
 using System;
 using System.Collections.Generic;
 
@@ -9,12 +9,7 @@ namespace UnityEngine
     {
         public float fieldOfView = 60f;
         public bool orthographic;
-        public float orthographicSize = 5f;
         public float nearClipPlane = 0.3f;
-        public float farClipPlane = 1000f;
-        public float depth;
-        public int cullingMask = -1;
-        public Color backgroundColor = Color.black;
 
         /// <summary>The Unity 4 name of orthographic.</summary>
         public bool isOrthoGraphic
@@ -46,10 +41,6 @@ namespace UnityEngine
 
     public class Shader : Object
     {
-        public static Shader Find(string name)
-        {
-            return new Shader { name = name };
-        }
     }
 
     public class Material : Object
@@ -75,18 +66,6 @@ namespace UnityEngine
         public void SetColor(string propertyName, Color value) { properties[propertyName] = value; }
         public void SetFloat(string propertyName, float value) { properties[propertyName] = value; }
         public void SetVector(string propertyName, Vector4 value) { properties[propertyName] = value; }
-
-        public float GetFloat(string propertyName)
-        {
-            object v;
-            return properties.TryGetValue(propertyName, out v) && v is float ? (float)v : 0f;
-        }
-
-        public Vector4 GetVector(string propertyName)
-        {
-            object v;
-            return properties.TryGetValue(propertyName, out v) && v is Vector4 ? (Vector4)v : Vector4.zero;
-        }
     }
 
     public class Renderer : Component
@@ -94,7 +73,6 @@ namespace UnityEngine
         public bool enabled = true;
         Material materialValue;
         public Material sharedMaterial;
-        public Material[] sharedMaterials = new Material[0];
 
         /// <summary>As in Unity, the renderer's own copy of its shared material.</summary>
         public Material material
@@ -110,12 +88,6 @@ namespace UnityEngine
             set { materialValue = value; }
         }
 
-        public Material[] materials
-        {
-            get { return sharedMaterials; }
-            set { sharedMaterials = value; }
-        }
-
         internal override void OnCloned()
         {
             materialValue = null;
@@ -126,31 +98,13 @@ namespace UnityEngine
     {
     }
 
-    public class SkinnedMeshRenderer : Renderer
-    {
-    }
-
-    public class Mesh : Object
-    {
-    }
-
     public class MeshFilter : Component
     {
-        public Mesh mesh;
-        public Mesh sharedMesh;
-    }
-
-    public class Light : Behaviour
-    {
-        public float intensity = 1;
-        public Color color = Color.white;
     }
 
     public static class RenderSettings
     {
         public static bool fog;
-        public static Color fogColor;
-        public static float fogDensity;
     }
 
     public class Texture : Object
@@ -180,25 +134,11 @@ namespace UnityEngine
         {
             return encoded;
         }
-
-        public byte[] EncodeToPNG()
-        {
-            return encoded;
-        }
-
-        public void Apply()
-        {
-        }
-    }
-
-    public class Sprite : Object
-    {
     }
 
     public class ParticleSystem : Component
     {
         public bool isPlaying { get; private set; }
-        public bool loop;
 
         public void Play() { isPlaying = true; }
         public void Stop() { isPlaying = false; }
@@ -208,7 +148,5 @@ namespace UnityEngine
     /// <summary>The Unity 4 legacy particle emitter.</summary>
     public class ParticleEmitter : Component
     {
-        public bool emit;
-        public bool enabled = true;
     }
 }

@@ -10,10 +10,6 @@ namespace UnityEngine
     {
         readonly byte[] content;
 
-        public TextAsset() : this("")
-        {
-        }
-
         public TextAsset(string text)
         {
             content = System.Text.Encoding.UTF8.GetBytes(text);
@@ -27,11 +23,6 @@ namespace UnityEngine
         public string text
         {
             get { return System.Text.Encoding.UTF8.GetString(content); }
-        }
-
-        public byte[] bytes
-        {
-            get { return content; }
         }
     }
 
@@ -79,11 +70,6 @@ namespace UnityEngine
             TextAsset asset = new TextAsset(File.ReadAllBytes(file));
             asset.name = Path.GetFileName(path);
             return asset;
-        }
-
-        public static T Load<T>(string path) where T : Object
-        {
-            return Load(path) as T;
         }
     }
 }

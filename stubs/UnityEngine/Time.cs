@@ -102,10 +102,5 @@ namespace UnityEngine
         {
             return Range(min, max);
         }
-
-        public static float RandomRange(float min, float max)
-        {
-            return Range(min, max);
-        }
     }
 }

@@ -20,11 +20,6 @@ namespace UnityEngine
         {
             fields.Add(new KeyValuePair<string, string>(fieldName, value));
         }
-
-        public void AddField(string fieldName, int i)
-        {
-            AddField(fieldName, i.ToString());
-        }
     }
 
     public class WWW : IDisposable
@@ -41,11 +36,6 @@ namespace UnityEngine
         public bool isDone
         {
             get { return Time.frameCount > frame; }
-        }
-
-        public float progress
-        {
-            get { return isDone ? 1f : 0f; }
         }
 
         public WWW(string url) : this(url, (WWWForm)null)
@@ -114,16 +104,6 @@ namespace UnityEngine
         public byte[] bytes
         {
             get { return content; }
-        }
-
-        public Texture2D texture
-        {
-            get
-            {
-                Texture2D t = new Texture2D(2, 2);
-                t.LoadImage(content);
-                return t;
-            }
         }
 
         public void Dispose()

@@ -4,13 +4,11 @@ namespace UnityEngine.UI
 {
     public class Graphic : Behaviour
     {
-        public Color color = Color.white;
     }
 
     public class Image : Graphic
     {
         public float fillAmount = 1f;
-        public Sprite sprite;
     }
 
     public class Text : Graphic
