@@ -181,6 +181,14 @@ namespace Runner.GameWorld
 
         }
 
+        /// <summary>
+        /// The car's collider reaching a spawned object's trigger (its rigidbody brings the contacts).
+        /// </summary>
+        void OnTriggerEnter(Collider other)
+        {
+            OnCollideWithTrigger(other);
+        }
+
         IEnumerator EnableObjectCoroutine(IReciveRaycastFromMovingObstacle spawnObject)
         {
             yield return new WaitForSeconds(0.1f);

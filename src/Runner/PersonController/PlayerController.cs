@@ -313,11 +313,26 @@ namespace Runner.PersonController
 
 		/// <summary>
 		/// Riding onto a ramp (a ramped obstacle's collider without a DeathCollisionScript) throws
-		/// the rider up to PlayerState's ramp height.
+		/// the rider up to PlayerState's ramp height. A moving car's trigger (a trigger collider under
+		/// its spawner, before it on the road, not part of the car) sets the car off, timed by the
+		/// trigger's distance to the spawner.
 		/// </summary>
 		void OnTriggerEnter(Collider other)
 		{
-			if (!IsRunning || isJumping || other.GetComponent<DeathCollisionScript>() != null)
+			if (!IsRunning)
+			{
+				return;
+			}
+			RGW_MovingObstacleSpawner carSpawner = other.GetComponentInParent<RGW_MovingObstacleSpawner>();
+			if (carSpawner != null && other.isTrigger && other.GetComponentInParent<RGW_Obstacle>() == null)
+			{
+				carSpawner.SetTriggerPosition(carSpawner.cachedTransform.position - other.transform.position);
+				// After this frame's updates: the car takes its rules' speed in LateUpdate, and an
+				// Update before that would find it standing and stop it.
+				carSpawner.Invoke("StartMoving", 0f);
+				return;
+			}
+			if (isJumping || other.GetComponent<DeathCollisionScript>() != null)
 			{
 				return;
 			}
