@@ -12,7 +12,6 @@ public static class InterstitialAds
     public static event Action<string> Message;
 
     public static bool IsCached { get; private set; }
-    public static bool BannerVisible { get; private set; }
 
     static AdView view;
 
@@ -52,7 +51,6 @@ public static class InterstitialAds
 
     public static void SetBannerVisible(bool visible)
     {
-        BannerVisible = visible;
         Debug.Log("Interstitial: banner " + (visible ? "shown" : "hidden"));
     }
 

@@ -41,7 +41,6 @@ namespace UnityEngine
         /// <summary>Set by the host; the stand-in device is online (the code's servers are mapped to this machine).</summary>
         public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static int targetFrameRate = -1;
-        public static string loadedLevelName { get; internal set; }
 
         public static AsyncOperation LoadLevelAsync(string levelName)
         {

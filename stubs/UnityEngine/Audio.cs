@@ -28,9 +28,6 @@ namespace UnityEngine
         public float maxDistance = 500f;
         public AudioRolloffMode rolloffMode;
 
-        /// <summary>The clip last played by PlayOneShot (host only reads it).</summary>
-        public AudioClip LastOneShot { get; private set; }
-
         public bool isPlaying
         {
             get
@@ -71,7 +68,6 @@ namespace UnityEngine
 
         public void PlayOneShot(AudioClip oneShot)
         {
-            LastOneShot = oneShot;
         }
     }
 }

@@ -77,7 +77,6 @@ namespace UnityEngine
                     DestroyNow(go);
                 }
             }
-            Application.loadedLevelName = name;
             Time.levelLoadTime = Time.time;
             deferred = new List<MonoBehaviour>();
             try

@@ -93,8 +93,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Collider collider;
-        public float distance;
-        public Vector3 point;
 
         public Transform transform
         {
@@ -148,7 +146,7 @@ namespace UnityEngine
                 float distance;
                 if (c.bounds.IntersectRay(ray, out distance) && distance <= maxDistance)
                 {
-                    hits.Add(new RaycastHit { collider = c, distance = distance, point = origin + ray.direction * distance });
+                    hits.Add(new RaycastHit { collider = c });
                 }
             }
             return hits.ToArray();

@@ -109,8 +109,6 @@ namespace UnityEngine
 
     public class Texture : Object
     {
-        public int width;
-        public int height;
     }
 
     public class Texture2D : Texture
@@ -119,8 +117,6 @@ namespace UnityEngine
 
         public Texture2D(int width, int height)
         {
-            this.width = width;
-            this.height = height;
         }
 
         /// <summary>Keeps the image file's bytes; a renderer would decode them.</summary>
@@ -138,10 +134,8 @@ namespace UnityEngine
 
     public class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; }
-
-        public void Play() { isPlaying = true; }
-        public void Stop() { isPlaying = false; }
+        public void Play() { }
+        public void Stop() { }
         public void Clear() { }
     }
 

@@ -29,7 +29,6 @@ namespace UnityEngine
         byte[] content = new byte[0];
         readonly int frame = Time.frameCount;
 
-        public string url { get; private set; }
         public string error { get; private set; }
 
         /// <summary>As in Unity, a request is never done in the frame that made it.</summary>
@@ -44,7 +43,6 @@ namespace UnityEngine
 
         public WWW(string url, WWWForm form)
         {
-            this.url = url;
             string target = Map(url);
             try
             {
