@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
 using System.Collections;
+using System.Globalization;
 using System.IO;
 using System.Threading;
 using UnityEngine;
@@ -225,7 +226,7 @@ namespace Runner.Missions
                 mission.SetMissionBalanceVariable(
                     chldNode["missionDescription"].InnerText,
                     int.Parse(chldNode["missionEnableLevel"].InnerText),
-                    float.Parse(chldNode["missionCoefficient"].InnerText),
+                    float.Parse(chldNode["missionCoefficient"].InnerText, CultureInfo.InvariantCulture),
                     int.Parse(chldNode["missionOffset"].InnerText),
                     int.Parse(chldNode["missionMaxValue"].InnerText),
                     int.Parse(chldNode["missionSkipPrice"].InnerText),
@@ -269,8 +270,8 @@ namespace Runner.Missions
             {
                 // The leading space written by SaveMissionList yields an empty first token, which
                 // is skipped. Tokens of two characters or fewer are also ignored, so mission IDs
-                // must be longer than two characters.
-                if (!string.IsNullOrEmpty(id) && id.Length > 2)
+                // must be longer than two characters. An ID no longer known is dropped as well.
+                if (!string.IsNullOrEmpty(id) && id.Length > 2 && missionAll.ContainsKey(id))
                     list.Add(GetMissionByID(id));
             }
         }
@@ -416,7 +417,7 @@ namespace Runner.Missions
             foreach (XmlNode chldNode in elemList)
             {
                 Mission mission = GetMissionByID(chldNode.Attributes["id"].Value);
-                mission.SetMissionBalanceVariable(chldNode["missionDescription"].InnerText, int.Parse(chldNode["missionEnableLevel"].InnerText), float.Parse(chldNode["missionCoefficient"].InnerText), int.Parse(chldNode["missionOffset"].InnerText), int.Parse(chldNode["missionMaxValue"].InnerText), int.Parse(chldNode["missionSkipPrice"].InnerText), int.Parse(chldNode["missionOffsetPrice"].InnerText), int.Parse(chldNode["missionCoolDownValue"].InnerText), chldNode["missionAutoRun"].InnerText == "0" ? false : true);
+                mission.SetMissionBalanceVariable(chldNode["missionDescription"].InnerText, int.Parse(chldNode["missionEnableLevel"].InnerText), float.Parse(chldNode["missionCoefficient"].InnerText, CultureInfo.InvariantCulture), int.Parse(chldNode["missionOffset"].InnerText), int.Parse(chldNode["missionMaxValue"].InnerText), int.Parse(chldNode["missionSkipPrice"].InnerText), int.Parse(chldNode["missionOffsetPrice"].InnerText), int.Parse(chldNode["missionCoolDownValue"].InnerText), chldNode["missionAutoRun"].InnerText == "0" ? false : true);
             }
 
 
@@ -578,14 +579,15 @@ namespace Runner.Missions
 
                 randomMissionIndex = UnityEngine.Random.Range(0, workMissionList.Count);
                 // An auto-run mission gets a fresh target and a baseline before the check. If it
-                // would be complete immediately, it is redrawn, unless it is the only candidate.
+                // would be complete immediately, it is redrawn, unless it is the only candidate or
+                // the tries are used up.
                 if (workMissionList[randomMissionIndex].missionAutoRun)
                 {
                     workMissionList[randomMissionIndex].GenerateMissionValue();
                     workMissionList[randomMissionIndex].UpdateOldMissionValue();
                     if (workMissionList[randomMissionIndex].MissionIsComplete())
                     {
-                        if (workMissionList.Count > 1)
+                        if (workMissionList.Count > 1 && ++loopCount < workMissionList.Count)
                             continue;
                     }
                 }
