@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Xml;
 using UnityEngine;
@@ -17,7 +18,7 @@ namespace Runner.Missions
 
             if (FileLoader.CheckFileForExisting(filePath) == false)
             {
-                File.Create(filePath);
+                File.Create(filePath).Close();
             }
 
             XmlNode prot = mXmlDoc.CreateElement("MissionList");
@@ -42,9 +43,8 @@ namespace Runner.Missions
 
                 XmlElement desc = mXmlDoc.CreateElement("missionDescription");
                 mission.AppendChild(desc);
-                // InnerXml is used, so a description holding markup characters is parsed as XML
-                // rather than stored as text.
-                desc.InnerXml = missionDescription.ToString();
+                // Stored as text, so markup characters in a description are escaped.
+                desc.InnerText = missionDescription.ToString();
 
                 XmlElement missionLevel = mXmlDoc.CreateElement("missionEnableLevel");
                 mission.AppendChild(missionLevel);
@@ -52,7 +52,7 @@ namespace Runner.Missions
 
                 XmlElement coef = mXmlDoc.CreateElement("missionCoefficient");
                 mission.AppendChild(coef);
-                coef.InnerXml = missionCoefficient.ToString();
+                coef.InnerXml = missionCoefficient.ToString(CultureInfo.InvariantCulture);
 
                 XmlElement offset = mXmlDoc.CreateElement("missionOffset");
                 mission.AppendChild(offset);
