@@ -13,8 +13,9 @@ namespace Runner.Missions
         public override void Init(MissionManager missionManager)
         {
             base.Init(missionManager);
-            // The target is capped at the number of bike skins available.
-            missionMaxValue = PlayerModelController.GetBikeSkinCount();
+            // The target is capped at the number of bike skins there are to buy (all but the
+            // default one).
+            missionMaxValue = System.Math.Min(missionMaxValue, PlayerModelController.GetBikeSkinCount() - 1);
         }
 
         public override void OnEnableMission()

@@ -13,8 +13,9 @@ namespace Runner.Missions
         public override void Init(MissionManager missionManager)
         {
             base.Init(missionManager);
-            // The target is capped at the number of player skins available.
-            missionMaxValue = PlayerModelController.GetPlayerSkinCount();
+            // The target is capped at the number of player skins there are to buy (all but the
+            // default one).
+            missionMaxValue = System.Math.Min(missionMaxValue, PlayerModelController.GetPlayerSkinCount() - 1);
         }
 
         public override void OnEnableMission()
