@@ -60,6 +60,7 @@ namespace Runner.Missions
 				return;
 
 			base.ResumeMission ();
+			UpdateOldMissionValue();
 
 			MissionManager.EventCollectCoin += CheckMissionOnComplete;
 

@@ -16,6 +16,8 @@ namespace Runner.Missions
 		{
 			base.OnEnableMission ();
 
+			UpdateOldMissionValue();
+
 			// Re-baselining at each run start keeps coins from outside the magnet window out of
 			// the count.
 			GameManager.OnPlay += UpdateOldMissionValue;
@@ -24,7 +26,7 @@ namespace Runner.Missions
 			MissionManager.EventCollectBonusMagnet += ResumeMission;
 			MissionManager.EventBonusMagnetEnd += StopMission;
 
-			// A magnet already active at enable is counted from now without re-baselining.
+			// A magnet already active at enable is counted from the baseline just taken.
 			if( DataManager.playerState.IsMagnet )
 				MissionManager.EventCollectCoin += CheckMissionOnComplete;
 		}
@@ -41,6 +43,7 @@ namespace Runner.Missions
 			// Baseline is taken at pickup so only coins gathered under this magnet add progress.
 			UpdateOldMissionValue();
 
+			MissionManager.EventCollectCoin -= CheckMissionOnComplete;
 			MissionManager.EventCollectCoin += CheckMissionOnComplete;
 		}
 

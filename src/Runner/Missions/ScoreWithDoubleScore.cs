@@ -41,6 +41,7 @@ namespace Runner.Missions
 			// Baseline is taken at pickup so only score earned under this power-up adds progress.
 			UpdateOldMissionValue();
 
+			MissionManager.EventCollectScore -= CheckMissionOnComplete;
 			MissionManager.EventCollectScore += CheckMissionOnComplete;
 		}
 
