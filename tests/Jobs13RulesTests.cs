@@ -12,7 +12,7 @@ namespace Tests
     public class Jobs13RulesTests
     {
         /// <summary>The game's mission manager, with its mission lists readable.</summary>
-        class Missions : MissionManager
+        internal class Missions : MissionManager
         {
             public List<Mission> Disabled { get { return disableMission; } }
             public List<Mission> Enabled { get { return enableMission; } }
@@ -22,17 +22,17 @@ namespace Tests
             }
         }
 
-        const string LevelOne = " moneyOR score scoreOR Tjump distanceOR loginF beatHS bonus key";
-        const string Higher = " bonusDS bonusDSOR bonusM bonusMOR bonusHJ bonusHJOR keyOR moneyNB moneyWM scoreNB scoreWDS jumpOR TjumpOR"
+        internal const string LevelOne = " moneyOR score scoreOR Tjump distanceOR loginF beatHS bonus key";
+        internal const string Higher = " bonusDS bonusDSOR bonusM bonusMOR bonusHJ bonusHJOR keyOR moneyNB moneyWM scoreNB scoreWDS jumpOR TjumpOR"
             + " distanceNB buyBS buyPS buyR spendC spendK upgradeB completeDM";
 
-        static void Multiplier(int level)
+        internal static void Multiplier(int level)
         {
             DataManager.playerState.AdditionalMultipler = 0;
             PlayerPrefs.SetInt(PlayerPrefKeys.playerLevel, level);
         }
 
-        static void Store(DbHelper.Tables table, params string[] keysAndValues)
+        internal static void Store(DbHelper.Tables table, params string[] keysAndValues)
         {
             for (int i = 0; i < keysAndValues.Length; i += 2)
             {
@@ -41,7 +41,7 @@ namespace Tests
         }
 
         /// <summary>Starts the mission manager on the current database (a fresh one unless kept), as GameScene does.</summary>
-        static Missions StartMissions(int level, bool loggedInToFacebook = false, bool keepDatabase = false)
+        internal static Missions StartMissions(int level, bool loggedInToFacebook = false, bool keepDatabase = false)
         {
             if (!keepDatabase)
             {
