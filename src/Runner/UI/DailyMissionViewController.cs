@@ -108,6 +108,7 @@ public class DailyMissionViewController : ViewControllerBase
 		base.viewWillDisAppear();
 
 		DailyMissionManager.onStartNewDay -= initDaysTabs;
+		GUIManager.nativeBack -= Close;
 
 		UIEventListener.Get(dailyMissionsView.btnHome.gameObject).onClick -= onBtnHomeClick;
 		UIEventListener.Get(dailyMissionsView.btnFriends.gameObject).onClick -= onBtnFriendsClick;

@@ -40,8 +40,7 @@ using Social.CalvevelFacebook;
             move = dealView.tweenSprite.GetComponents<TweenPosition>();
             move[0].from = new Vector3(ShopMainController.width, -124f, 0f);
             move[1].to = new Vector3(ShopMainController.width, -124f, 0f);
-            // Unsubscribed only inside Close, so a screen popped another way stays attached to the
-            // native back handler.
+            // Unsubscribed in Close and in viewWillBackAction, the other way this screen is popped.
             GUIManager.nativeBack += Close;
         }
 
@@ -112,6 +111,7 @@ using Social.CalvevelFacebook;
 
         public override void viewWillBackAction()
         {
+            GUIManager.nativeBack -= Close;
             navigationController.popViewController();
         }
 
@@ -180,6 +180,7 @@ using Social.CalvevelFacebook;
         {
             if (available)
             {
+                UIEventListener.Get(dealView.btnVideoForBox.gameObject).onClick -=onVideoButtonClick;
                 UIEventListener.Get(dealView.btnVideoForBox.gameObject).onClick +=onVideoButtonClick;
                 dealView.btnVideoForBox.SetState(UIButtonColor.State.Normal, true);
                 dealView.btnVideoForBox.GetComponent<BoxCollider>().enabled = true;
@@ -218,6 +219,7 @@ using Social.CalvevelFacebook;
                 UIEventListener.Get(dealView.btnVideoForBox.gameObject).onClick -=onVideoButtonClick;
             }
             Vungle.adPlayableEvent -= AdAvailabilityChange;
+            Vungle.onAdFinishedEvent -= GetBox;
 
             UIEventListener.Get(dealView.btnDoubleCoins.gameObject).onClick -=OnShopItemClick;
 
