@@ -42,5 +42,28 @@ namespace Tests
             Assert.DoesNotContain("not on screen: btn", output);
             Assert.Contains("button btnPlay", HostProcess.Screens(output).Last());
         }
+
+        /// <summary>The settings shown again after the prompt that a login brings (progress from another device on
+        /// the server): one tap on the push slider turns the reminders off, one on the Facebook button logs out.</summary>
+        [Fact]
+        public void SettingsShownAgainTakeOneSliderAndOneFacebookTapOnce()
+        {
+            Dictionary<string, Dictionary<string, string>> saved = new Dictionary<string, Dictionary<string, string>>
+            {
+                { Jobs15Tests.Me, new Dictionary<string, string> { { "ApplicationID", "another device" } } },
+            };
+            using (Jobs15Tests.GameServer server = new Jobs15Tests.GameServer(saved))
+            {
+                string data = HostProcess.AfterTutorial();
+                List<string[]> s = Screens(HostProcess.Run(data, Commands("tap btnClose", "tap btnSettings", "tap btnFacebook", "wait 2",
+                    "tap btnNo", "wait 1", "tap sliderPush", "tap btnFacebook", "wait 1"), server.Environment));
+
+                Assert.Contains("label labelMessage: Progress saved on another device was found. Load it?", s[3]);
+                Assert.Equal("0", Stored(data, "PlayerSettings", "AllowNotification"));
+                Assert.Contains("label label: Log in", s.Last());
+                string log = HostProcess.Log(data);
+                Assert.DoesNotContain("Facebook: logged in", log.Substring(log.IndexOf("Facebook: logged out")));
+            }
+        }
     }
 }

@@ -20,7 +20,7 @@ namespace Tests
     {
         /// <summary>The progress server with a data folder of its own, optionally seeded with users' fields
         /// (fbid → field → value); stopped on Dispose.</summary>
-        sealed class GameServer : IDisposable
+        internal sealed class GameServer : IDisposable
         {
             readonly Process process;
             readonly string data = HostProcess.NewFolder();
@@ -72,7 +72,7 @@ namespace Tests
             }
         }
 
-        const string Me = "100000000000001";
+        internal const string Me = "100000000000001";
 
         /// <summary>Friends' high scores on the server: Maria 120, John 40 (Anna and Tom have none).</summary>
         static Dictionary<string, Dictionary<string, string>> FriendScores()

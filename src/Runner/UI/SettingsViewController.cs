@@ -76,8 +76,7 @@ namespace Runner.UI
             settingsView.iconSound.isEnabled = SoundsManager.isSoundEnabled;
             settingsView.iconMusic.isEnabled = SoundsManager.isMusicEnabled;
             settingsView.btnClose.isEnabled = true;
-            // Not removed in viewWillDisAppear, so each appearance adds another delegate, and more
-            // than one may be registered.
+            // Cleared in viewWillDisAppear, so only one delegate is registered at a time.
             settingsView.sliderPush.onChange.Add(new EventDelegate(onSliderChange));
             UIEventListener.Get(settingsView.btnInfo.gameObject).onClick += OnBtnInfoClick;
             UIEventListener.Get(settingsView.btnClose.gameObject).onClick += onBtnCloseClick;
@@ -101,6 +100,8 @@ namespace Runner.UI
             UIEventListener.Get(settingsView.btnMusic.gameObject).onClick -= onBtnMusicClick;
             UIEventListener.Get(settingsView.btnSound.gameObject).onClick -= onBtnSoundClick;
             UIEventListener.Get(settingsView.btnCloseInfo.gameObject).onClick -= OnBtnCloseInfoClick;
+            UIEventListener.Get(settingsView.btnFacebook.gameObject).onClick -= onBtnFacebookClick;
+            settingsView.sliderPush.onChange.Clear();
             RemoveFacebookEventListeners();
 
         }
