@@ -65,5 +65,27 @@ namespace Tests
                 Assert.DoesNotContain("Facebook: logged in", log.Substring(log.IndexOf("Facebook: logged out")));
             }
         }
+
+        /// <summary>With a bag for every coin more (ReqCoinsStep 1) paying all its coins, a shielded ride passes
+        /// more than eight bags: those taken after the eighth show the last name and their size. The game's
+        /// random source is seeded (the road brings the same bags each time).</summary>
+        [Fact]
+        public void CoinBagsAfterTheEighthKeepItsNameAndShowTheirSize()
+        {
+            string data = HostProcess.AfterTutorial();
+            using (SQLiteConnection db = new SQLiteConnection(HostProcess.Database(data)))
+            {
+                db.Execute("UPDATE GameSetting SET Value = '1' WHERE Key = 'ReqCoinsStep'");
+                db.Execute("UPDATE GameSetting SET Value = '100' WHERE Key = 'AwardPercent'");
+            }
+            InProcessGame game = new InProcessGame();
+            game.Call("Stubs", "UnityEngine.Random", "InitState", 1);
+            string shield = "doubletap\n" + string.Concat(Enumerable.Repeat("wait 2\n", 9));
+            List<string[]> s = Screens(game.Run(data, "tap btnClose\ntap btnPlay\nwait 2\n" + string.Concat(Enumerable.Repeat(shield, 5)) + "quit\n"));
+
+            string[] bags = s.SelectMany(screen => Labels(screen, "PrizeScore")).Distinct().ToArray();
+            Assert.Contains(bags, bag => bag.StartsWith(@"Botomless Bag\n + ") && int.Parse(bag.Substring(18)) > 8);
+            Assert.DoesNotContain("Exception", HostProcess.Log(data));
+        }
     }
 }

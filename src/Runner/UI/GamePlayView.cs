@@ -208,8 +208,8 @@ namespace Runner.UI
             {
                 prTwa.ResetToBeginning();               
                 prizeSize = PrizeCoins.GetCoinsPrizeSize();
-                // The prize name index advances after the prize text fades. Stepping past the last
-                // of the eight names makes ShowCoinDPS index out of range.
+                // The prize name index advances after the prize text fades. Past the last of the
+                // eight names, ShowCoinDPS keeps showing the last one.
                 _coinPrizeCounter++;
                
               
@@ -262,7 +262,7 @@ namespace Runner.UI
             PrizeCoins.LosePrize += ResetBagCoinsProgressBarWithAnimation;
             PrizeCoins.CollectPrize += ShowCoinDPS;
             PrizeCoins.LosePrize += UpdatePrizeCostIfNotTake;
-            StartCoroutine(UpdatePlayerResults());
+            StartCoroutine("UpdatePlayerResults");
         }
 
         void ResetAfterRestart()
@@ -300,8 +300,8 @@ namespace Runner.UI
 
         void ShowCoinDPS()
         {           
-            // _coinPrizeCounter must stay below the number of names in _coinPrizeName.
-            PrizeScore.text = _coinPrizeName[_coinPrizeCounter] + "\n + "+prizeSize;
+            // Bags after the eighth keep the last name.
+            PrizeScore.text = _coinPrizeName[Math.Min(_coinPrizeCounter, _coinPrizeName.Count - 1)] + "\n + "+prizeSize;
             prTwa.Play();
             prTwp.Play();
             prTwr.Play();
@@ -326,9 +326,7 @@ namespace Runner.UI
             PrizeCoins.CollectPrize -= ShowCoinDPS;
             PrizeCoins.LosePrize -= UpdatePrizeCostIfNotTake;
                 bonusWidget.onChange -= new UIWidget.OnDimensionsChanged(UpdateBonusAlignment);
-            // StopCoroutine is given a new enumerator instance here, which is not the one started
-            // in OnEnable.
-            StopCoroutine(UpdatePlayerResults());
+            StopCoroutine("UpdatePlayerResults");
         }
 
         void CountingAfterRespawn()
