@@ -129,14 +129,14 @@ namespace Host
             Caption(toggle.stateDisabled, off);
         }
 
-        /// <summary>The revive offer: its radial timer runs for 5 s (it drains durationTime a second); the free
+        /// <summary>The revive offer: its radial timer runs for 5 s (durationTime); the free
         /// button holds the invite face (child 0) and the video face (child 1); the hint for the next friend,
         /// own record or coin prize shows when the screen opens.</summary>
         static GameObject SaveMe()
         {
             return View<SaveMeView>(v =>
             {
-                v.durationTime = 0.2f;
+                v.durationTime = 5f;
                 Under(v.btnYes, v.btnYesLable);
                 Caption(Child(v.btnNo, "Invite"), "Invite friends");
                 Caption(Child(v.btnNo, "Video"), "Watch a video");

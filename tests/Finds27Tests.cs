@@ -87,5 +87,16 @@ namespace Tests
             Assert.Contains(bags, bag => bag.StartsWith(@"Botomless Bag\n + ") && int.Parse(bag.Substring(18)) > 8);
             Assert.DoesNotContain("Exception", HostProcess.Log(data));
         }
+
+        /// <summary>The revive offer drains over its duration (the host's 5 s), not at that rate.</summary>
+        [Fact]
+        public void TheReviveOfferLastsItsDuration()
+        {
+            List<string[]> s = Screens(HostProcess.Run(HostProcess.AfterTutorial(),
+                Commands(new[] { "tap btnClose", "tap btnPlay", "wait 2", "swipe left", "swipe right" }.Concat(Enumerable.Repeat("wait 0.5", 30)))));
+
+            int offered = s.Count(screen => screen.Contains("button btnYes"));
+            Assert.InRange(offered, 9, 11);
+        }
     }
 }

@@ -133,9 +133,9 @@ namespace Runner.UI
             {
                 if (!StopUpdate)
                 {
-                    // Progress falls by deltaTime * durationTime each frame; with 2.5 it empties
-                    // in about 0.4 s of unpaused frames.
-                    Progress -= Time.deltaTime * durationTime;
+                    // Progress falls by deltaTime / durationTime each frame, so it empties in
+                    // durationTime seconds of unpaused frames.
+                    Progress -= Time.deltaTime / durationTime;
                     timeProgressSprite.fillAmount = Progress;
                     var value = timeProgressSprite.fillAmount.ToString();
                     // The label shows the first decimal digit of the fill, e.g. "0.73" gives 7.
