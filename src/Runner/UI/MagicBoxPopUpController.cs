@@ -176,7 +176,7 @@ namespace Runner.UI
         void onButtonMoneyYesClick()
         {
             NotEnoughMoneyCotroller.OnButtonYesClick -= onButtonMoneyYesClick;
-            NotEnoughMoneyCotroller.OnButtonYesClick -= onButtonMoneyNoClick;
+            NotEnoughMoneyCotroller.OnButtonNoClick -= onButtonMoneyNoClick;
 
             InAppPurchase.PurchaseManager.PropertyChanged += PropertyChanged;
 
@@ -186,8 +186,8 @@ namespace Runner.UI
 
         void onButtonMoneyNoClick()
         {
-            NotEnoughMoneyCotroller.OnButtonNoClick -= onButtonMoneyYesClick;
-            NotEnoughMoneyCotroller.OnButtonYesClick -= onButtonMoneyNoClick;
+            NotEnoughMoneyCotroller.OnButtonNoClick -= onButtonMoneyNoClick;
+            NotEnoughMoneyCotroller.OnButtonYesClick -= onButtonMoneyYesClick;
 
             NotEnoughMoneyCotroller.ControllerInstance.Close();
         }

@@ -216,7 +216,7 @@ namespace Runner.UI
         private void OnButtonMoneyYesClick()
         {
             NotEnoughMoneyCotroller.OnButtonYesClick -= OnButtonMoneyYesClick;
-            NotEnoughMoneyCotroller.OnButtonYesClick -= OnButtonMoneyNoClick;
+            NotEnoughMoneyCotroller.OnButtonNoClick -= OnButtonMoneyNoClick;
             PurchaseManager.PropertyChanged += PropertyChanged;
             if (PurchaseManager.FastPurchase(_respawnWish, PurchaseMethod.SEMIBUY))
             {
@@ -256,8 +256,8 @@ namespace Runner.UI
         {
            
             saveMeView.AllowProgressBarUP();
-            NotEnoughMoneyCotroller.OnButtonNoClick -= OnButtonMoneyYesClick;
-            NotEnoughMoneyCotroller.OnButtonYesClick -= OnButtonMoneyNoClick;
+            NotEnoughMoneyCotroller.OnButtonNoClick -= OnButtonMoneyNoClick;
+            NotEnoughMoneyCotroller.OnButtonYesClick -= OnButtonMoneyYesClick;
             NotEnoughMoneyCotroller.ControllerInstance.Close();
         }
 
@@ -284,8 +284,8 @@ namespace Runner.UI
             }
             else
             {
-                NotEnoughMoneyCotroller.OnButtonNoClick -= OnButtonMoneyYesClick;
-                NotEnoughMoneyCotroller.OnButtonYesClick -= OnButtonMoneyNoClick;
+                NotEnoughMoneyCotroller.OnButtonNoClick -= OnButtonMoneyNoClick;
+                NotEnoughMoneyCotroller.OnButtonYesClick -= OnButtonMoneyYesClick;
             }
         }
 
@@ -358,9 +358,7 @@ namespace Runner.UI
             {
 
 
-                // Availability is checked for the MagicBox place, but the ad is shown for the
-                // Revival place.
-                if (AdsManager.AdAvailable(Network.Place.MagicBox))
+                if (AdsManager.AdAvailable(Network.Place.Revival))
                 {
                     GameInputManager.SetTouchEnabledState(false);
                     AdsManager.ShowVideoAd(AllowFreeRes, NotAllow,Network.Place.Revival);
