@@ -148,6 +148,7 @@ namespace Runner.UI
 			
 			// delvie action from event
 			gameOverView.missionListView.onChange -= updateMissionList;
+			MagicTransform.shared.EndProgressAnimation -= EndProgressAnimation;
 			
 			// remove btnNext action
 			UIEventListener.Get(gameOverView.btnNext.gameObject).onClick -= onBtnNextClick;
@@ -399,12 +400,13 @@ namespace Runner.UI
 			initFriendView ();
 
 			// Once the menus finish hiding, they are played forward again so they reappear with
-			// the friends panel. The back action also moves from the empty handler to Close at
-			// that point.
+			// the friends panel. The mission screen is taken down and the back action moves from
+			// the empty handler to Close at that point.
 			gameOverView.tweensBottomMenu.onFinished.Clear();
 			gameOverView.tweensBottomMenu.AddOnFinished(()=>{
 				// disable next button 
 				gameOverView.btnNext.gameObject.SetActive(false);
+				disableMissionView();
 
 				gameOverView.tweensBottomMenu.PlayForward ();
 				gameOverView.tweensTopMenu.PlayForward ();
@@ -422,6 +424,7 @@ namespace Runner.UI
 			gameOverView.tweenMissionsSprite.from = new Vector3(0,14,0);
 
 			// play animation
+			gameOverView.tweenMissionsSprite.onFinished.Clear();
 			gameOverView.tweenMissionsSprite.ResetToBeginning();
 			gameOverView.tweenMissionsSprite.PlayForward ();
 			gameOverView.tweenFriendsSprite.PlayForward ();
