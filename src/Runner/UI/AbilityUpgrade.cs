@@ -61,11 +61,17 @@ namespace Runner.UI
         { 
             bikeScroll.GetCurrentScrollElement().Ability.Improve();
             UpdateAbilityAfterPurchaseUpgrade();
-            UpdateAbilityLabels();
+            UpdateAbilityLabels(true);
         }
 
         public void OpenBuyedBike()
         {
+            // A bike without an ability shows as the normal display does, without upgrade and stars.
+            if (IsCurrentBikeHasAbility())
+            {
+                UpdateDisplayBikeAbilityProgress();
+                return;
+            }
             // The progress is read before the labels are built, because both the labels and the
             // cost use _abilityProgress.
             UpdateAbilityForBikeCurrentBike();
@@ -73,7 +79,7 @@ namespace Runner.UI
             starProgress.SetVisibleState(true);
             SetProgressBarInCenter(true);
             PlayOpenBikeAbilityTween();
-            UpdateAbilityLabels();
+            UpdateAbilityLabels(false);
         }
 
         /// <summary>
@@ -90,7 +96,7 @@ namespace Runner.UI
             }
         }
 
-        private void UpdateAbilityLabels()
+        private void UpdateAbilityLabels(bool isUpgradeBought)
         {
             var ability = bikeScroll.GetCurrentScrollElement().Ability;
             float nextAbilityValue = ability.GetNextValue();
@@ -112,9 +118,9 @@ namespace Runner.UI
                 {"Grade", _abilityProgress.ToString()},
                 {"Cost", _upgradeCost.ToString()}
             };
-            // This runs on every label refresh, including opening a newly bought bike, not only
-            // after an upgrade.
-            Stats.Statistics.CustomEventWithParametrs(Stats.Events.Buy_Bike_Upgrade, statParams);
+            // Only after an upgrade, not when a newly bought bike is opened.
+            if (isUpgradeBought)
+                Stats.Statistics.CustomEventWithParametrs(Stats.Events.Buy_Bike_Upgrade, statParams);
         }
 
         /// <summary>
