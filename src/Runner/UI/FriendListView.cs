@@ -244,7 +244,7 @@ namespace Runner.UI
 		
 		public void RemoveInvitableFriend(FriendItem item)
 		{
-			UIEventListener.Get (item.gameObject).onClick -= OnInvitableFriendClick;
+			UIEventListener.Get (item.btnInvite.gameObject).onClick -= OnInvitableFriendClick;
 			friendList.Remove(item);
 			NGUITools.Destroy(item.gameObject);
 			uiGrid.Reposition();
@@ -263,7 +263,7 @@ namespace Runner.UI
 			{
 				if (item.isInvitable)
 				{
-					UIEventListener.Get (item.gameObject).onClick -= OnInvitableFriendClick;
+					UIEventListener.Get (item.btnInvite.gameObject).onClick -= OnInvitableFriendClick;
 				}
 			}
 			if (friendList != null && friendList.Count > 0)

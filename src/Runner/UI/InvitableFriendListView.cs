@@ -36,8 +36,7 @@ namespace Runner.UI
         private FacebookLoginController loginController;
 
         /// <summary>
-        /// Reset to an empty list in Init, so a lookup only finds entries that are added to this
-        /// in-memory list.
+        /// The invites recorded in the database, read again in Init.
         /// </summary>
         List<InvitableFriendsList> InviteFriendsBefore;
         void OnEnable()
@@ -69,7 +68,7 @@ namespace Runner.UI
         {
             // Rows are built only when the user is logged in and the friend list is loaded;
             // otherwise the grid stays empty.
-            InviteFriendsBefore = new List<InvitableFriendsList>();
+            InviteFriendsBefore = DbHelper.Connection.Table<InvitableFriendsList>().ToList();
             if (SocialNetworkingManager.isLogged && SocialNetworkingManager.isFriendListLoaded)
             {
                 LoadLeaderboard();
@@ -295,7 +294,7 @@ namespace Runner.UI
 
         public void RemoveInvitableFriend(FriendItem item)
         {
-            UIEventListener.Get(item.gameObject).onClick -= OnInvitableFriendClick;
+            UIEventListener.Get(item.btnInvite.gameObject).onClick -= OnInvitableFriendClick;
             friendList.Remove(item);
             NGUITools.Destroy(item.gameObject);
             uiGrid.Reposition();
@@ -314,7 +313,7 @@ namespace Runner.UI
             {
                 if (element.isInvitable)
                 {
-                    UIEventListener.Get(element.gameObject).onClick -= OnInvitableFriendClick;
+                    UIEventListener.Get(element.btnInvite.gameObject).onClick -= OnInvitableFriendClick;
                 }
             }
             if (friendList != null && friendList.Count > 0)
