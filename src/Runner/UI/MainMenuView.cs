@@ -53,27 +53,34 @@ namespace Runner.UI
 
         #endregion
 
+        private IEnumerator fovChange;
+
         #endregion
 
         #region Methods
 
         public void StartViewDelay()
         {
-            StartCoroutine(DelayBeforeMainMenuAnimation());
+            StartCoroutine("DelayBeforeMainMenuAnimation");
         }
 
         /// <summary>
-        /// Stops every coroutine on this view, which also cuts off FOV changes and touch blocking
-        /// in progress. A touch block cut off this way leaves touch off.
+        /// Stops only the delayed start; FOV changes and touch blocking in progress run on.
         /// </summary>
         public void StopViewDelay()
         {
-            StopAllCoroutines();
+            StopCoroutine("DelayBeforeMainMenuAnimation");
         }
 
+        /// <summary>
+        /// A new change stops the one still running, so two never step against each other.
+        /// </summary>
         public void ChangeFOV(float value, bool smooth = false)
         {
-            StartCoroutine(_changeFOV(value, smooth));
+            if (fovChange != null)
+                StopCoroutine(fovChange);
+            fovChange = _changeFOV(value, smooth);
+            StartCoroutine(fovChange);
         }
 
         public void BlockButtons()
