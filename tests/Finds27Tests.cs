@@ -8,14 +8,6 @@ namespace Tests
     /// <summary>Issue 27: the screens' faults that a run from the start shows, on typed input.</summary>
     public class Finds27Tests
     {
-        static string Stored(string data, string table, string key)
-        {
-            using (SQLiteConnection db = new SQLiteConnection(HostProcess.Database(data)))
-            {
-                return db.ExecuteScalar<string>("SELECT Value FROM " + table + " WHERE Key = ?", key);
-            }
-        }
-
         /// <summary>Daily missions left for the shop: a back press later, on the settings over the menu, closes
         /// the settings, and the menu (after its Facebook pop-up) takes taps again.</summary>
         [Fact]
@@ -59,7 +51,7 @@ namespace Tests
                     "tap btnNo", "wait 1", "tap sliderPush", "tap btnFacebook", "wait 1"), server.Environment));
 
                 Assert.Contains("label labelMessage: Progress saved on another device was found. Load it?", s[3]);
-                Assert.Equal("0", Stored(data, "PlayerSettings", "AllowNotification"));
+                Assert.Equal("0", Jobs13Tests.Stored(data, "PlayerSettings", "AllowNotification"));
                 Assert.Contains("label label: Log in", s.Last());
                 string log = HostProcess.Log(data);
                 Assert.DoesNotContain("Facebook: logged in", log.Substring(log.IndexOf("Facebook: logged out")));
@@ -73,11 +65,7 @@ namespace Tests
         public void CoinBagsAfterTheEighthKeepItsNameAndShowTheirSize()
         {
             string data = HostProcess.AfterTutorial();
-            using (SQLiteConnection db = new SQLiteConnection(HostProcess.Database(data)))
-            {
-                db.Execute("UPDATE GameSetting SET Value = '1' WHERE Key = 'ReqCoinsStep'");
-                db.Execute("UPDATE GameSetting SET Value = '100' WHERE Key = 'AwardPercent'");
-            }
+            Jobs13Tests.Store(data, "GameSetting", "ReqCoinsStep", "1", "AwardPercent", "100");
             InProcessGame game = new InProcessGame();
             game.Call("Stubs", "UnityEngine.Random", "InitState", 1);
             string shield = "doubletap\n" + string.Concat(Enumerable.Repeat("wait 2\n", 9));

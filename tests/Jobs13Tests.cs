@@ -24,7 +24,7 @@ namespace Tests
             }
         }
 
-        static string Stored(string data, string table, string key)
+        internal static string Stored(string data, string table, string key)
         {
             using (SQLiteConnection db = new SQLiteConnection(HostProcess.Database(data)))
             {
