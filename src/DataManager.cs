@@ -74,13 +74,11 @@ public class DataManager : MonoBehaviour
         public bool isPushEnabled
         {
             get {
-                // Reads and writes under the music key in the PlayerSettings table, not under
-                // pushNotificationEnabled, so this value shares its key name with the music switch
-                // kept in PlayerPrefs.
-                return DbHelper.GetGameAndPlayerSettings(PlayerPrefKeys.musicEnabled, DbHelper.Tables.PlayerSettings) != "0";
+                // The key has no seeded row: a missing one reads as on, and the first write adds it.
+                return DbHelper.GetGameAndPlayerSettings(PlayerPrefKeys.pushNotificationEnabled, DbHelper.Tables.PlayerSettings) != "0";
             }
             set {
-                DbHelper.SetGameAndPlayerSettings(PlayerPrefKeys.musicEnabled, value ? "1" : "0", DbHelper.Tables.PlayerSettings);
+                DbHelper.SaveNow(PlayerPrefKeys.pushNotificationEnabled, value ? "1" : "0", DbHelper.Tables.PlayerSettings);
             }
         }
     }

@@ -453,10 +453,10 @@ public class PlayerState {
 
     public int PlayerSessionCount
 	{
-		// Reads and writes the same multiplier key as ScoreMultipler, with firstRunSessionCount as
-		// the fallback value.
-		get { return Convert.ToInt32(DbHelper.GetGameAndPlayerSettings(PlayerPrefKeys.multiplier, DbHelper.Tables.PlayerSettings, PlayerPrefDefs.firstRunSessionCount.ToString())); }
-		set { DbHelper.SetGameAndPlayerSettings(PlayerPrefKeys.multiplier, value); }
+		// Kept under its own key, with firstRunSessionCount as the fallback value; the key has no
+		// seeded row, so it is written at once and the first write adds it.
+		get { return Convert.ToInt32(DbHelper.GetGameAndPlayerSettings(PlayerPrefKeys.playerSessionCount, DbHelper.Tables.PlayerSettings, PlayerPrefDefs.firstRunSessionCount.ToString())); }
+		set { DbHelper.SaveNow(PlayerPrefKeys.playerSessionCount, value); }
 	}
 
 	public int GetBonusLevel(string bonusName)
@@ -506,8 +506,7 @@ public class PlayerState {
         {
             if (CheckPlayerSkinAvailable(i))
             {
-                // The list uses the transport key prefix even for player skins.
-                result.Add(PlayerPrefKeys.buyedTransportBase + i);
+                result.Add(PlayerPrefKeys.buyedPlayerSkinBase + i);
             }
         }
 
@@ -800,9 +799,9 @@ public class PlayerState {
 	}
 
     public bool DecreaseKeyCountInShop(int decrease) {
+        // DecreaseKeyCount raises EventSpendKey, once for each spend.
         if (DecreaseKeyCount(decrease))
         {
-            MissionManager.CallEvent(MissionManager.EventSpendKey);
             return true;
         }
         return false;
@@ -888,8 +887,6 @@ public class PlayerState {
 
         KeyCount -= decreaseValue;
         KeyCount = KeyCount < 0 ? 0 : KeyCount;
-        // DecreaseKeyCountInShop raises this event again, so a shop spend fires EventSpendKey
-        // twice.
         MissionManager.CallEvent(MissionManager.EventSpendKey);
         return true;
     }

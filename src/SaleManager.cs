@@ -119,8 +119,8 @@ public class SaleManager : MonoBehaviour
                 ItemDescription = player.Description,
                 IsLocal = 1,
                 DiscountPercentage = "25",
-                StartTime = string.Format("{0:dd/MM/yyyy HH:mm:ss}", DateTime.Now),
-                EndTime = string.Format("{0:dd/MM/yyyy HH:mm:ss}", DateTime.Now.AddDays(2)),
+                StartTime = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:dd/MM/yyyy HH:mm:ss}", DateTime.Now),
+                EndTime = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:dd/MM/yyyy HH:mm:ss}", DateTime.Now.AddDays(2)),
             };
             CreateSaleInstance(before);
             UpdateSaleInformationInDB();
@@ -163,12 +163,13 @@ public class SaleManager : MonoBehaviour
             nextSaleItem.Type = "Bike";
         }
 
-        // When the counter passes the end of the chosen list, the other list is tried. If that one
-        // is exhausted too, the rotation restarts at the first player with counter 1.
+        // When the counter passes the end of the chosen list, the other list is tried (a player
+        // there takes the counter one further). If that one is exhausted too, the rotation restarts
+        // at the first player with counter 1.
         if (_sequenceNumber > dictionary[nextSaleItem.Type].Count)
         {
             string type = nextSaleItem.Type == "Bike" ? "Player" : "Bike";
-            if (_sequenceNumber >= dictionary[type].Count)
+            if (_sequenceNumber + (type == "Player" ? 1 : 0) > dictionary[type].Count)
             {
                 _sequenceNumber = 1;
                 nextSaleItem.Name = dictionary["Player"].First();

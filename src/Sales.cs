@@ -97,23 +97,22 @@ public class Sale
     public DateTime StartTime { get; set; }
 
     /// <summary>
-    /// Reads only the dd.MM.yyyy form, but writes dd/MM/yyyy HH:mm:ss, so a written value does not
-    /// parse back and becomes DateTime.Now. Example: "05.03.2020" reads as 5 March 2020 at
-    /// midnight.
+    /// Reads the server's dd.MM.yyyy form and the dd/MM/yyyy HH:mm:ss form it writes, with invariant
+    /// culture. Example: "05.03.2020" reads as 5 March 2020 at midnight.
     /// </summary>
     [XmlElement("StartTime")]
     public string StartTimeSerialize
     {
         get
         {
-            return string.Format("{0:dd/MM/yyyy HH:mm:ss}", StartTime);
+            return string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:dd/MM/yyyy HH:mm:ss}", StartTime);
         }
 
         set
         {
             DateTime dateValue;
             // Any text that fails to parse falls back to the current local time.
-            this.StartTime = (DateTime.TryParseExact(value, "dd'.'MM'.'yyyy", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out dateValue)) ? dateValue : DateTime.Now;
+            this.StartTime = (DateTime.TryParseExact(value, new[] { "dd'.'MM'.'yyyy", "dd/MM/yyyy HH:mm:ss" }, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out dateValue)) ? dateValue : DateTime.Now;
         }
     }
 
@@ -125,14 +124,14 @@ public class Sale
     {
         get
         {
-            return string.Format("{0:dd/MM/yyyy HH:mm:ss}", EndTime);
+            return string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:dd/MM/yyyy HH:mm:ss}", EndTime);
         }
 
         set
         {
             DateTime dateValue;
             // Same parsing rule as StartTime: a failed parse sets the end to now.
-            this.EndTime = (DateTime.TryParseExact(value, "dd'.'MM'.'yyyy", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out dateValue)) ? dateValue : DateTime.Now;
+            this.EndTime = (DateTime.TryParseExact(value, new[] { "dd'.'MM'.'yyyy", "dd/MM/yyyy HH:mm:ss" }, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out dateValue)) ? dateValue : DateTime.Now;
         }
     }
     public string InApp { get; set; }

@@ -139,7 +139,8 @@ namespace Tests
             sales.UpdateActiveSale();
             Assert.Equal(new[] { "Max", "Player", "25" }, Sale());
 
-            string[][] rotation = { new[] { "Cross", "Bike", "25" }, new[] { "Lily", "Player", "25" }, new[] { "Chopper", "Bike", "25" }, new[] { "Max", "Player", "25" } };
+            string[][] rotation = { new[] { "Cross", "Bike", "25" }, new[] { "Lily", "Player", "25" }, new[] { "Chopper", "Bike", "25" },
+                new[] { "Sport", "Bike", "25" }, new[] { "Max", "Player", "25" } };
             foreach (string[] next in rotation)
             {
                 EndLocalSale();
