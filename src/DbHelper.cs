@@ -226,9 +226,10 @@ public class DbHelper : MonoBehaviour
             }
             if (Stats.Statistics != null)
                 Stats.Statistics.CustomEvent(Stats.Events.Setting_Update_From_Server);
-            // SettingVersion is saved even when the Settings.xml download failed, so the same
-            // version is not retried on the next run.
-            SaveNow("SettingVersion", version, Tables.GameSetting);
+            // SettingVersion is saved only when Settings.xml was downloaded, so a failed download is
+            // retried on the next run.
+            if (www.error == null)
+                SaveNow("SettingVersion", version, Tables.GameSetting);
         }
         else
         {

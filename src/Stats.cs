@@ -148,6 +148,10 @@ public class Stats : MonoBehaviour
     {
       
         NotificationTimeEvent = true;
+        // A timer still running from an earlier call is stopped, so only the newest one clears the
+        // flag.
+        if (t != null)
+            t.Dispose();
         t = new System.Timers.Timer();
         t.AutoReset = false;
         t.Elapsed += new System.Timers.ElapsedEventHandler(OffNotificationEvent);
@@ -328,7 +332,7 @@ public class Stats : MonoBehaviour
             temp *= 2;
         }
         result = temp / 2;
-        if (number - result < temp - number) return result;
+        if (number - result <= temp - number) return result;
         return temp;
     }
 

@@ -39,6 +39,11 @@ public class TapjoyLogic : MonoBehaviour
         {
             Tapjoy.Connect();
         }
+        else
+        {
+            // Already connected: no connect success comes, so the placements are made here.
+            HandleConnectSuccess();
+        }
 
     }
     public void ShowRewardVideoForMagicBox()

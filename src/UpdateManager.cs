@@ -162,7 +162,8 @@ public class UpdateManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Failed requests raise nothing, so a caller waiting on a failed operation is never notified.
+	/// Failed requests raise nothing, except that a failed friend score request counts as an
+	/// empty reply, so the batch of friend requests still finishes.
 	/// </summary>
 	IEnumerator WaitForRequest(WWW www, int NumberOfOperation)
 	{
@@ -174,6 +175,10 @@ public class UpdateManager : MonoBehaviour
 			Stats.Statistics.CustomEvent(Stats.Events.Send_Request);
 			OnResponse(www.text, NumberOfOperation);
 		} 
+		else if (NumberOfOperation == 5)
+		{
+			UpdateFriendScore ("{}");
+		}
 	}
 
 
@@ -404,13 +409,14 @@ public class UpdateManager : MonoBehaviour
 				case "2":
 					try
 					{
-						// A partially applied merge still clears the flag, so it is not retried.
+						// The flag is cleared only after a whole merge, so a failed one is tried again
+						// on the next download.
 						UpDateInDB (userInfo);
+						DbHelper.SaveNow("notSynchronized", (int)0, DbHelper.Tables.GameSetting);
 					}
 					catch (Exception)
 					{			
 					}
-					DbHelper.SaveNow("notSynchronized", (int)0, DbHelper.Tables.GameSetting);
 					notSynchedData = DbHelper.GetGameAndPlayerSettings ("notSynchronized", DbHelper.Tables.GameSetting);
 				break;
 			}
@@ -490,9 +496,8 @@ public class UpdateManager : MonoBehaviour
 		Hashtable Result = MiniJSON.jsonDecode(str) as Hashtable;
 		Hashtable userInfo = Result ["user_info"] as Hashtable;
 
-		// A missing user_info throws here, before the counter decrements, so the batch never
-		// reaches zero from this reply.
-		if (userInfo.Keys.Count != 0)
+		// A reply without user_info updates no score but still counts.
+		if (userInfo != null && userInfo.Keys.Count != 0)
 		{
 			List<UserInfo> sourceFriendList = SocialNetworkingManager.GetFriendsList(true);
 			if (sourceFriendList == null || sourceFriendList.Count == 0)

@@ -58,7 +58,12 @@ namespace Runner.Social.CalvevelFacebook
 			// With no resolver, external DTDs and entities in the file are not fetched while
 			// loading.
 			xmlDocument.XmlResolver = null;
-			xmlDocument.Load(FileLoader.GetFullFilePath("/socialData/playerInfo.xml"));
+			// Before any profile is saved there is no file; the document then stays empty and the
+			// state becomes an error below.
+			if (FileLoader.CheckFileForExisting(FileLoader.GetFullFilePath("/socialData/playerInfo.xml")))
+			{
+				xmlDocument.Load(FileLoader.GetFullFilePath("/socialData/playerInfo.xml"));
+			}
 
 			// If the root lacks any of the four elements, the indexer returns null and reading
 			// InnerText throws rather than reaching the error state.

@@ -304,7 +304,9 @@ namespace Runner.Social.FriendsBeater
 		
 		static int GetTimeToBeatNextFriend(int receivingScoreSpeed)
 		{
-			if (usersList.Count == 0) 
+			// Without a current friend (not yet faded in, or the beat stopped) there is no friend to
+			// show.
+			if (usersList.Count == 0 || currentBeatingFriend == null) 
 			{
 				return -1;
 			}
@@ -365,7 +367,7 @@ namespace Runner.Social.FriendsBeater
 				    (timeToBeatPlayer != -1 && timeToBeatFriend != -1 && timeToBeatPlayer < timeToBeatFriend)) 
 				{
 					info.infoType = BeatInfo.InfoType.Player;
-					info.Scores = GetLeftDistanceToScore();
+					info.Scores = GetLeftDistanceToScore((int)(SocialNetworkingManager.GetPlayerInfo().GetUserScore() - DataManager.playerState.CurrentScores));
 				} 
 				else 
 				{
@@ -373,7 +375,7 @@ namespace Runner.Social.FriendsBeater
 					// Shows the first name plus the last-name initial, for example "Ann B.", or
 					// just the first name when the last name is empty.
 					info.Name = currentBeatingFriend.UserName + " " + (currentBeatingFriend.UserLastName.Length > 0 ? currentBeatingFriend.UserLastName.Substring(0, 1) + "." : string.Empty);
-					info.Scores = GetLeftDistanceToScore();
+					info.Scores = GetLeftDistanceToScore(lastUserScores);
 					
 					if (currentBeatingFriend.ImageState == UserInfo.UserInfoState.IS_READY) 
 					{
@@ -396,11 +398,11 @@ namespace Runner.Social.FriendsBeater
 			return info;
 		}
 		
-		static string GetLeftDistanceToScore()
+		static string GetLeftDistanceToScore(int scores)
 		{
 			// Stats.GetScorePerSecond returns an int, so this divides as integers before scaling.
 			// For example, 250 / 100 = 2, and 2 × 10 m/s gives 20 m.
-			double metersInDistance = lastUserScores / Stats.GetScorePerSecond() * Stats.GetMetersPerSecond();
+			double metersInDistance = scores / Stats.GetScorePerSecond() * Stats.GetMetersPerSecond();
 			if (metersInDistance < 5000) 
 			{
 				if (metersInDistance < 1) 
