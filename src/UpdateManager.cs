@@ -363,6 +363,8 @@ public class UpdateManager : MonoBehaviour
 		counter2 = float.Parse (DbHelper.GetGameAndPlayerSettings ("k_resurrectionChanceProgress", DbHelper.Tables.PlayerSettings));
 		DataManager.playerState.ResurrectionChanceProgress = (counter2 > DataManager.playerState.ResurrectionChanceProgress) ? counter2 : DataManager.playerState.ResurrectionChanceProgress;
 
+		DbHelper.SaveNow("notSynchronized", (int)0, DbHelper.Tables.GameSetting);
+
 		// Dependent systems reload from the freshly written tables; this must stay after all
 		// writes.
 		Runner.PersonController.PlayerModelController.UpdateModelWithPlaying();
@@ -409,10 +411,9 @@ public class UpdateManager : MonoBehaviour
 				case "2":
 					try
 					{
-						// The flag is cleared only after a whole merge, so a failed one is tried again
-						// on the next download.
+						// UpDateInDB clears the flag once the data is in, so a merge that fails before
+						// that is tried again on the next download.
 						UpDateInDB (userInfo);
-						DbHelper.SaveNow("notSynchronized", (int)0, DbHelper.Tables.GameSetting);
 					}
 					catch (Exception)
 					{			

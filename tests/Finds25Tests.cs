@@ -108,20 +108,26 @@ namespace Tests
         }
 
         [Fact]
-        public void FriendScoreRequestsThatFailStillEndTheBatch()
+        public void FriendScoreRequestsThatFailStillEndTheBatchAndADownloadThatFailsToMergeStaysPending()
         {
             Device.NewDatabase();
             SetStatic(typeof(SocialNetworkingManager), "friendsList", new List<UserInfo>());
             GameObject updates = new GameObject("Updates");
+            UpdateManager sync = updates.AddComponent<UpdateManager>();
             int raised = 0;
             UpdateManager.FriendUpdateCallback count = () => raised++;
             UpdateManager.OnFriendScoreUpdate += count;
-            updates.AddComponent<UpdateManager>().UpdateFriendScoreInList(new List<string> { "1", "2" });
+            sync.UpdateFriendScoreInList(new List<string> { "1", "2" });
             Engine.Step();
             Engine.Step();
             UpdateManager.OnFriendScoreUpdate -= count;
-            UnityEngine.Object.DestroyImmediate(updates);
             Assert.Equal(1, raised);
+
+            DbHelper.SaveNow("notSynchronized", 2, DbHelper.Tables.GameSetting);
+            typeof(UpdateManager).GetMethod("ProcessPlayerData", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(sync, new object[]
+                { "{\"user_info\":{\"ApplicationID\":\"" + DbHelper.GetApplicationId() + "\",\"BikeSkins\":\"skinX\"}}" });
+            Assert.Equal("2", DbHelper.GetGameAndPlayerSettings("notSynchronized", DbHelper.Tables.GameSetting));
+            UnityEngine.Object.DestroyImmediate(updates);
         }
 
         [Fact]
