@@ -167,6 +167,8 @@ namespace Host
         static GameObject CoinPrefab()
         {
             GameObject coin = new GameObject("Coin");
+            // The layer a moving car's forward ray looks for: coins in its way are hidden until it has passed.
+            coin.layer = LayerMask.NameToLayer("RaycastFromMoving");
             Empty(coin, "Model", Vector3.zero);
             coin.AddComponent<CoinObject>();
             coin.AddComponent<CoinCollisionListener>();

@@ -286,8 +286,8 @@ public class PlatformManager : MonoBehaviour {
 	
     private void UpdateWorld()
     {
-		// Keeps spawning until the next spawn point is at least renderDistance away. If
-		// GetPlatform keeps returning null the spawn point never moves and this loop never ends.
+		// Keeps spawning until the next spawn point is at least renderDistance away. When no
+		// piece is free it stops, and the next call (each second) tries again.
 		while (((platformSpawnPoint - playerTransform.position).magnitude < renderDistance)) {
 			
 			tempCoroutinuePlatform = GetPlatform();
@@ -300,6 +300,10 @@ public class PlatformManager : MonoBehaviour {
 				currentActivePlatformList.Add(null);
 	            
 				currentActivePlatformList[4] = tempCoroutinuePlatform;
+			}
+			else
+			{
+				break;
 			}
 		}
     }

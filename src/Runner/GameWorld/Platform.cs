@@ -86,8 +86,7 @@ namespace Runner.GameWorld
 		/// <summary>
 		/// Returns the nearest collectible spot more than MinDistanceBetweenPrize ahead of the
 		/// player, or null if none qualifies. With LastPlatform it falls back to the farthest
-		/// collectible instead of null. Throws on an empty collectible list when the state needs
-		/// First or Last.
+		/// collectible instead of null; a piece without collectibles gives null in every state.
 		/// </summary>
 		public PlatformObject GetNearestSpawner(int state = 0)
 		{
@@ -98,9 +97,8 @@ namespace Runner.GameWorld
 
 			// Pairs each collectible with the next one in list order and keeps it only when its
 			// local z exceeds the next one's by more than 2. The range is Count - 1 long, so the
-			// last item is never kept here; with one or zero items the range is empty, since Count
-			// - 1 of zero is -1 and Enumerable.Range then throws.
-			var Collection = Enumerable.Range(0, CoinAndBonusCollection.Count - 1).Select(i => 
+			// last item is never kept here; with one or zero items the range is empty.
+			var Collection = Enumerable.Range(0, Math.Max(0, CoinAndBonusCollection.Count - 1)).Select(i => 
 			                                        new { 
 															currentValue = 	CoinAndBonusCollection[i],
 															beforeValue = 	CoinAndBonusCollection[i + 1]
@@ -113,7 +111,7 @@ namespace Runner.GameWorld
 					// For a middle piece the closest-to-start collectible is also a candidate, so
 					// a piece that passed no gap check can still give a prize.
 					CoinAndBonusCollection.Sort(PlatformObject.CompareDependantObjectByDistance);
-					Collection.Add(CoinAndBonusCollection.First());
+					Collection.AddRange(CoinAndBonusCollection.Take(1));
 					break;
 			}
 	
@@ -127,7 +125,7 @@ namespace Runner.GameWorld
 					if (state == (int)PlatformState.LastPlatform) {
 						
 						CoinAndBonusCollection.Sort(PlatformObject.CompareDependantObjectByDistance);
-						return CoinAndBonusCollection.Last();
+						return CoinAndBonusCollection.LastOrDefault();
 					}else
 						return null;
 			}

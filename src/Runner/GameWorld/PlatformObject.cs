@@ -182,13 +182,12 @@ namespace Runner.GameWorld
 		public PlatformSegment activeModel = null;
 		
 		/// <summary>
-		/// Replaces the model when the pack has changed, then always takes a fresh segment from the
-		/// current pack. If the pack is the same, the previous model is replaced without being
-		/// recycled.
+		/// Recycles the previous model, whatever its pack, then always takes a fresh segment from
+		/// the current pack.
 		/// </summary>
 		public override void Activate ()
 		{
-			if (activeModel != null && activeModel.resourcePack != resourcePack) {
+			if (activeModel != null) {
 				
 				Deactivate();
 			}

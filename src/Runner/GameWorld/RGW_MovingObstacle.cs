@@ -116,9 +116,8 @@ namespace Runner.GameWorld
 
             // the layermask of the raycast, which tells the method which layer to collide with
             layerMask = LayerMask.NameToLayer("RaycastFromMoving");
-            // Inverts the layer index, not a bit mask, so the cast uses the resulting bit pattern
-            // as its mask.
-            layerMask = ~layerMask;
+            // The index becomes the mask of that one layer.
+            layerMask = 1 << layerMask;
 
 
             if(this.gameObject.activeInHierarchy)
@@ -324,7 +323,7 @@ namespace Runner.GameWorld
 
         public void LateUpdate()
         {
-            if (!isRaycastDetectionEnabled || !isMoving || !GameManager.isGamePlaying())
+            if (!isMoving || !GameManager.isGamePlaying())
             {
                 return;
             }
@@ -332,7 +331,7 @@ namespace Runner.GameWorld
             internal_TargetSpeed = m_targetSpeed;
 
             // A car set to stop halts once it reaches or passes its spawner origin on local z.
-            if (internal_TargetSpeed == 0)
+            if (isRaycastDetectionEnabled && internal_TargetSpeed == 0)
             {
                 if (this.cachedTransform.localPosition.z <= 0)
                 {

@@ -132,6 +132,12 @@ namespace Runner.GameWorld
         {
             if (activeObstacle != null)
             {
+                // One hidden by a car gets its colliders and renderers back, so the pooled copy is
+                // whole when it is spawned again.
+                if (IsObjectDisabled)
+                {
+                    SetObjectEnabledState(true);
+                }
                 // Hidden before being returned to the pool.
                 activeObstacle.gameObject.SetActive(false);
                 activeObstacle.gameObject.Recycle();
