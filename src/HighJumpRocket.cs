@@ -34,10 +34,19 @@ public class HighJumpRocket : MonoBehaviour
 
 	void OnEnable ()
 	{
-		// There is no matching unsubscribe in OnDisable, so a disabled rocket still reacts to
-		// these events.
+		// Taken off before they are added, so a rocket enabled again holds them once; a disabled
+		// rocket still reacts to these events, and OnDestroy releases them.
+		MissionManager.EventCollectHighJump -= UpdateState;
+		MissionManager.EventHighJumpEnd -= UpdateState;
 		MissionManager.EventCollectHighJump += UpdateState;
 		MissionManager.EventHighJumpEnd += UpdateState;
+	}
+
+	void OnDestroy ()
+	{
+		MissionManager.EventCollectHighJump -= UpdateState;
+		MissionManager.EventHighJumpEnd -= UpdateState;
+		MissionManager.EventJump -= FireOn;
 	}
 
 	void FireOn ()
@@ -56,8 +65,8 @@ public class HighJumpRocket : MonoBehaviour
 			rocketModel.SetActive(true);
 			playerEffects.SetHightJumpSmokeEffectState(true);
 			playerEffects.SetDustEffectState(true);
-			// Multicast delegates allow duplicates; each high-jump collect while active adds
-			// another FireOn.
+			// Taken off first: a high jump collected again while active keeps one FireOn.
+			MissionManager.EventJump -= FireOn;
 			MissionManager.EventJump += FireOn;
 		}
 		else

@@ -208,6 +208,7 @@ public class PlayerAnimationController : MonoBehaviour
 		// Ride is not forced over a jump or fast ride; turns and jumps clear the fast-ride flag.
 		if(!m_PlayerController.IsJumping() && !isFastRideActive)
 		{
+			IKFocus.IKActive = true;
 			PlayPlayerAndBikeAnimation("Ride");
 		}
 	}
@@ -236,8 +237,8 @@ public class PlayerAnimationController : MonoBehaviour
 		isFastRideActive = false;
 		if(DataManager.playerState.IsHighJump)
 		{
-			// IK is released for the rocket jump so the clip moves the hands; only
-			// DidEndStartRideAnimation sets it back on.
+			// IK is released for the rocket jump so the clip moves the hands; the ride after
+			// the landing sets it back on.
 			IKFocus.IKActive = false;
 			PlayPlayerAndBikeAnimation("StartBigJump");
 		}

@@ -52,7 +52,14 @@ public class PopUpGetBonusView : MonoBehaviour
 
 
         // Pause or death hides the offer and resume or respawn shows it again; finish or restart
-        // removes it.
+        // removes it. A resume enables it again, so the handlers are taken off before they are
+        // added.
+        GameManager.OnPause -= OnPause;
+        GameManager.OnPlayerDead -= OnPause;
+        GameManager.OnResume -= OnResume;
+        GameManager.OnRespawn -= OnResume;
+        GameManager.OnGameFinished -= OnFinished;
+        GameManager.OnRestart -= OnFinished;
         GameManager.OnPause += OnPause;
         GameManager.OnPlayerDead += OnPause;
         GameManager.OnResume += OnResume;

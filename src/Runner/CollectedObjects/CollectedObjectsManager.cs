@@ -133,7 +133,7 @@ namespace Runner.CollectedObjects
 		public void BonusCooldownCoroutine ()
 		{
 			InCD = 1;
-			StartCoroutine (FillBack ());
+			StartCoroutine ("FillBack");
 			StartCoroutine (Blink ());
 		}
 
@@ -154,12 +154,11 @@ namespace Runner.CollectedObjects
 
 
 		/// <summary>
-		/// StopCoroutine is given a new enumerator here, not the one started in
-		/// BonusCooldownCoroutine.
+		/// Stops the cooldown fill started by name in BonusCooldownCoroutine.
 		/// </summary>
 		public void StopCalculateCD ()
 		{
-			StopCoroutine (FillBack ());
+			StopCoroutine ("FillBack");
 		}
 
 		public void ShowShieldWidget ()
@@ -769,11 +768,12 @@ namespace Runner.CollectedObjects
 
 		/// <summary>
 		/// InCD is decremented on every call, including calls made while the shield is inactive.
+		/// The ride is torn down only if one is still on and PreDeactivate has not done it.
 		/// </summary>
 		public override void DeactivateBonus ()
 		{
 			CollectedObjectsManager.sharedManager ().InCD--;
-			if (!resetSetting) {
+			if (!resetSetting && IsBonusActive) {
 				ResetShieldSettings ();
 			}
 			resetSetting = false;
