@@ -11,6 +11,8 @@ using Random = UnityEngine.Random;
 public class MagicBox
 {
 	private int _boxAmount;
+	// One generator for every draw: generators made within the same tick would share a seed.
+	private static readonly System.Random rand = new System.Random();
 
     public MagicBox()
     {
@@ -94,11 +96,10 @@ public class MagicBox
         List<E> randomList = new List<E>();
 
         List<E> tempList = new List<E>(inputList);
-        System.Random r = new System.Random();
         int randomIndex = 0;
         while (tempList.Count > 0)
         {
-            randomIndex = r.Next(0, tempList.Count);
+            randomIndex = rand.Next(0, tempList.Count);
             randomList.Add(tempList[randomIndex]);
             tempList.RemoveAt(randomIndex);
         }
@@ -118,7 +119,6 @@ public class MagicBox
 		bool shuffled = false;
         try {
 
-		System.Random rand = new System.Random();
 		if (list == null) {
 			list = new List<KeyValuePair<int, string>>();
 			foreach (MagicBoxItem boxItem in BoxItems) {
@@ -172,6 +172,10 @@ public class MagicBox
         }
         catch (Exception)
         {
+            // A failed draw leaves no earlier prize as the current one.
+            if (!shuffled) {
+                CurrentItem = null;
+            }
             return string.Empty;
 
         }

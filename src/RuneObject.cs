@@ -58,6 +58,8 @@ public class RuneObject : MonoBehaviour
         vectorRotation.y = startRotationPhase;
 		vectorRotation.z = rotationObjectTransform.localRotation.z;
 		cachedTransform.Rotate(vectorRotation);
+		// The spin in FixedUpdate turns about y alone.
+		vectorRotation.x = vectorRotation.z = 0;
         startRotationPhase += phaseStep;
     }
 

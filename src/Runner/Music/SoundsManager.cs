@@ -487,12 +487,13 @@ namespace Runner.Music
 				shieldBikeAudioSource.loop                          = false;
 				shieldBikeAudioSource.Play();
 			}
-			StartCoroutine(PlayLoopedMotoCoroutine());
+			StopCoroutine("PlayLoopedMotoCoroutine");
+			StartCoroutine("PlayLoopedMotoCoroutine");
 		}
 
         IEnumerator PlayLoopedMotoCoroutine()
         {
-            // Any fade already running is reset to NOT_FADED here, so it also restarts.
+            // A fade already running was stopped by playSoundMoto; this one starts over.
             volumeFaded = LoopedMoto.NOT_FADED;
             float volumeValue = shieldBikeAudioSource.volume;
             float fadeValue = 0.5f;
@@ -614,8 +615,9 @@ namespace Runner.Music
 				else
 				{
 					// The position is kept so that enabling music again resumes from the same
-					// point.
-					sharedInstance.musicStopTime = sharedInstance.backgroundMusic.time;
+					// point; music already stopped keeps the position saved then.
+					if (sharedInstance.backgroundMusic.isPlaying)
+						sharedInstance.musicStopTime = sharedInstance.backgroundMusic.time;
 					sharedInstance.backgroundMusic.Stop();
 				}
 			}
