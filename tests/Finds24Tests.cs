@@ -222,6 +222,7 @@ namespace Tests
         public void TheMultiBoostOfferPausedAndResumedLeavesNoHandlersOnceHidden()
         {
             InProcessGame game = new InProcessGame();
+            game.Call("Stubs", "UnityEngine.Random", "InitState", 68);
             int[] handlers = null;
             game.Run(HostProcess.AfterTutorial(), Commands("tap btnClose", "tap btnPlay", "wait 0.5", "doubletap", "call Runner.UI.GamePlayViewController:ActiveMultyBonusButton",
                 "tap btnPause", "tap btnResume", "wait 4", "wait 11", "#hidden"), (mark, output) =>
