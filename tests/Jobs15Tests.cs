@@ -191,8 +191,11 @@ namespace Tests
             {
                 string data = HostProcess.AfterTutorial();
                 Play(data, "tap btnClose\n" + LogInFromSettings, server);
-                // A new start while logged in: the session and the cached friends are taken up again.
-                List<string[]> screens = Play(data, "tap btnPlay\nwait 1\nswipe left\nswipe right\nwait 0.5\nwait 5\n", server);
+                // A new start while logged in: the session and the cached friends are taken up again. The random
+                // source is seeded so that the road brings the crash after John is passed and before Maria is.
+                InProcessGame game = new InProcessGame();
+                game.Call("Stubs", "UnityEngine.Random", "InitState", 1);
+                List<string[]> screens = PlayInProcess(game, data, "tap btnPlay\nwait 1\nswipe left\nswipe right\nwait 0.5\nwait 5\n", server, (mark, output) => new string[0]);
 
                 // The points left are John's score (40) less the run's, cut to whole points (the status rounds);
                 // once John is passed the next is Maria (120).
