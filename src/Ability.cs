@@ -92,7 +92,6 @@ public class Ability
     }
     public float GetAbsoluteValueLongMagnet()
     {
-        var tmpp = MaxValue * DataManager.playerState.LongMagnetProgress;
         return MaxValue * DataManager.playerState.LongMagnetProgress;
     }
     public float GetAbsoluteValueAdditionalCoins()
@@ -130,7 +129,6 @@ public class Ability
     public int GetImproveCount()
     {
         var type = typeof(Ability);
-        var paramArr = new object[] { };
         // An empty or unknown AbilityName gives a null method here and an exception on Invoke.
         var method = type.GetMethod("GetImproveCount" + AbilityName);
         return (int)method.Invoke(this, null);
@@ -140,15 +138,13 @@ public class Ability
     public void Improve()
     {
         var type = typeof(Ability);
-        var paramArr = new object[] { };
         var method = type.GetMethod("Improve" + AbilityName);
-        var tmp = method.Invoke(this, null);
+        method.Invoke(this, null);
     }
     // Get Absolut value
     public float GetAbsoluteValue()
     {
         var type = typeof(Ability);
-        var paramArr = new object[] { };
         var method = type.GetMethod("GetAbsoluteValue" + AbilityName);
         return (float)method.Invoke(this, null);
     }
@@ -156,7 +152,6 @@ public class Ability
     public float GetNextValue()
     {
         var type = typeof(Ability);
-        var paramArr = new object[] { };
         var method = type.GetMethod("GetNextValue" + AbilityName);
         return (float)method.Invoke(this, null);
     }

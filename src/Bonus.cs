@@ -31,7 +31,7 @@ public class Bonus
 		get
 		{
 		    int amount;
-            bool result = Int32.TryParse(DbHelper.GetGameAndPlayerSettings(BonusType.ToString(), DbHelper.Tables.Bonuses), out amount);
+            Int32.TryParse(DbHelper.GetGameAndPlayerSettings(BonusType.ToString(), DbHelper.Tables.Bonuses), out amount);
 			return amount;
 		}
 

@@ -140,8 +140,7 @@ public class BonusSpawner : CollectedPlatfromObject, IReciveRaycastFromMovingObs
     protected override RuneObject GetCollectedObject()
     {
         BonusManager.shared.StartCoolDown();
-        RuneObject temp = GetRandomItem(CollectedObjectsManager.sharedManager().possibleRunes);
-        return temp;
+        return GetRandomItem(CollectedObjectsManager.sharedManager().possibleRunes);
     }
 
     /// <summary>

@@ -87,8 +87,7 @@ public class MagicBox
 
 	public MagicBoxItem GetMagicBoxItem(string name)
 	{
-		MagicBoxItem временный = BoxItems.FirstOrDefault(x => x.Name == name);
-		return временный;
+		return BoxItems.FirstOrDefault(x => x.Name == name);
 	}
 
     private List<E> ShuffleList<E>(List<E> inputList)

@@ -119,7 +119,7 @@ public class PlatformManager : MonoBehaviour {
 			nearestPlatform.Activate();
 				
 		}
-		catch(Exception e) {
+		catch(Exception) {
 			//Turn off too
 		}
 
@@ -333,7 +333,7 @@ public class PlatformManager : MonoBehaviour {
 			}
 
 
-		}catch(Exception e) {
+		}catch(Exception) {
 			
 			//Turn off too
 		}

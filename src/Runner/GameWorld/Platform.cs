@@ -134,9 +134,7 @@ namespace Runner.GameWorld
 			// ahead.
 			objs.Sort (PlatformObject.CompareDependantObjectByDistance);
 
-			PlatformObject nearestView = objs.First();
-
-			return nearestView;
+			return objs.First();
 		}
 	
 		

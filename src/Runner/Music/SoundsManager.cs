@@ -418,7 +418,6 @@ namespace Runner.Music
 
 		public static bool isSoundPlaying()
 		{
-			bool retValue = false;
 			foreach (AudioSource iPoolAudioSource in sharedInstance.poolAudioSource)
 			{
 				if (iPoolAudioSource.isPlaying)
@@ -426,7 +425,7 @@ namespace Runner.Music
 					return true;
 				}
 			}
-			return retValue;
+			return false;
 		}
 
 		public static bool SetSoundState
