@@ -156,7 +156,7 @@ public class MagicBox
 
 				return pair.Value;
 			} else {
-				new_rand -= (double)(pair.Key / sum);
+				new_rand -= pair.Key / sum;
 			}
 		}
 

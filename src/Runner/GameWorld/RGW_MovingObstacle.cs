@@ -86,7 +86,7 @@ namespace Runner.GameWorld
                 {
                     GameObject emptyAudioObject = new GameObject();
                     emptyAudioObject.name = "MusicForCar";
-                    source=emptyAudioObject.AddComponent<AudioSource>() as AudioSource;
+                    source=emptyAudioObject.AddComponent<AudioSource>();
                     emptyAudioObject.transform.parent = this.cachedTransform;
                     emptyAudioObject.transform.localPosition = new Vector3 (0f, 0f, -8.0f);
                 }
