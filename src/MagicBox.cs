@@ -10,7 +10,6 @@ using Random = UnityEngine.Random;
 /// </summary>
 public class MagicBox
 {
-	private int _boxAmount;
 	// One generator for every draw: generators made within the same tick would share a seed.
 	private static readonly System.Random rand = new System.Random();
 
@@ -57,8 +56,7 @@ public class MagicBox
     }
 
 	/// <summary>
-	/// The count is read from and written to the MagicBox boost's stored Amount; _boxAmount is only
-	/// written here and never read.
+	/// The count is read from and written to the MagicBox boost's stored Amount.
 	/// </summary>
 	public int BoxAmount
 	{
@@ -69,7 +67,6 @@ public class MagicBox
 
 		set
 		{
-			_boxAmount = value;
 			BonusManager.shared.BoostList.First(x => x.BonusType == Bonus.TypeOfBonus.MagicBox).Amount = value;
 		}
 	}

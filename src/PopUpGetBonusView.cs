@@ -23,7 +23,6 @@ public class PopUpGetBonusView : MonoBehaviour
 				 
     private static TweenPosition _tweenPosition;
 	private static bool _stopUpdate;
-	private bool HideInProcess;
 	private int _cost = 1;
 	private float _timeLeft = 10;
     private float _time = 10;
@@ -38,7 +37,6 @@ public class PopUpGetBonusView : MonoBehaviour
         // 10-second offer.
         Instance = this;
         ShowTime = true;
-        HideInProcess = false;
 
         _tweenPosition = TweenPosition;
         _tweenPosition.onFinished.Clear();

@@ -339,7 +339,6 @@ namespace Runner.CollectedObjects
 	/// </summary>
 	public class DoubleScoreProgress : CollectedObjectWithProgressBase
 	{
-		private bool localScoreState;
 		public int AdditionalMultiplerOld;
 
 		public override bool IsBonusActive {
@@ -427,7 +426,6 @@ namespace Runner.CollectedObjects
 				AdditionalMultiplerOld = DataManager.playerState.AdditionalMultipler;
 				DataManager.playerState.AdditionalMultipler += DataManager.playerState.PlayerMultiplier;
 				GamePlayView.sharedInstance.SetActiveStateDoubleScoreBonus (true);
-				localScoreState = BonusCollectState.ScoreState;
 				BonusCollectState.ScoreState = false;
 			} else {
 				GetScoreForAdditionalBonusTime (DataManager.playerState.DoubleScoreStartTime + DataManager.playerState.DoubleScoreBoostDuration - Time.time);
@@ -452,8 +450,6 @@ namespace Runner.CollectedObjects
 
 	public class HighJumpProgress : CollectedObjectWithProgressBase
 	{
-		private bool localHighJumpState;
-
 		public override bool IsBonusActive {
 			get {
 				return DataManager.playerState.IsHighJump;
@@ -517,7 +513,6 @@ namespace Runner.CollectedObjects
 				IsBonusActive = true;
 				PlayerController.sharedInstance.SetPlayerHighJumpActive (true);
 				GamePlayView.sharedInstance.SetActiveStateHighJumpBonus (true);
-				localHighJumpState = BonusCollectState.HighJumpState;
 				BonusCollectState.HighJumpState = false;
 			} else {
 				GetScoreForAdditionalBonusTime (DataManager.playerState.HighJumpStartTime + DataManager.playerState.HighJumpBoostDuration - Time.time);
@@ -539,8 +534,6 @@ namespace Runner.CollectedObjects
 
 	public class MagnetProgress : CollectedObjectWithProgressBase
 	{
-		private bool localMagnetState;
-
 		public override bool IsBonusActive {
 			get {
 				return DataManager.playerState.IsMagnet;
@@ -601,7 +594,6 @@ namespace Runner.CollectedObjects
 			if (!IsBonusActive) {
 				IsBonusActive = true;
 				GamePlayView.sharedInstance.SetActiveStateMagnetBonus (true);
-				localMagnetState = BonusCollectState.MagnetSate;
 				BonusCollectState.MagnetSate = false;
 				PlayerController.sharedInstance.SetPlayerMagnetActive (true);
 			} else {
