@@ -81,9 +81,9 @@ public class BonusManager : MonoBehaviour
 		// the last index is used anyway and a duplicate is added. The index range comes from
 		// BoostList but indexes ScreenBoostList, so both arrays must have at least the same
 		// length.
-		int handshake = 0;
+		int attempt = 0;
 		int attemps = 100;
-		while (++handshake < attemps)
+		while (++attempt < attemps)
 		{
 			randomIndex = UnityEngine.Random.Range(0, BoostList.Length);
 			if (!BoostInScene.Contains(ScreenBoostList[randomIndex]))

@@ -147,7 +147,7 @@ public class BonusSpawner : CollectedPlatfromObject, IReciveRaycastFromMovingObs
     /// Shuffles by sorting on random keys. A new System.Random per call seeded from the clock can
     /// repeat the same order within one tick.
     /// </summary>
-    public RuneObject[] RandomizeStrings(RuneObject[] arr)
+    public RuneObject[] ShuffleRunes(RuneObject[] arr)
     {
         System.Random rand = new System.Random();
         List<KeyValuePair<int, RuneObject>> list = new List<KeyValuePair<int, RuneObject>>();
@@ -182,7 +182,7 @@ public class BonusSpawner : CollectedPlatfromObject, IReciveRaycastFromMovingObs
             // With percents 100 and 30 and a point of 50, only the 100 item qualifies; a point of
             // 20 lets both in.
             results = arrProbs.Where(x => x.occurancePersent >= randomPoint).ToArray();
-            results = RandomizeStrings(results);
+            results = ShuffleRunes(results);
             for (int i = 0, iLen = results.Length; i < iLen; ++i)
             {
                 if (!BonusManager.shared.ActiveRuneObjects.Contains(results[i].name))

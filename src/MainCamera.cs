@@ -176,13 +176,13 @@ public class MainCamera : MonoBehaviour
 	/// </summary>
 	private System.Collections.IEnumerator WaitCameraPosition()
 	{
-		float deltaX = playerController.cachedTransform.position.z - cachedTransform.position.z;
+		float deltaZ = playerController.cachedTransform.position.z - cachedTransform.position.z;
 		float deltaY = Math.Abs(3.1f - cachedTransform.position.y);
 
 		while (true)
 		{
 			yield return null;
-			if (deltaX >= 3.8f && deltaY < 0.1f)
+			if (deltaZ >= 3.8f && deltaY < 0.1f)
 			{
 				break;
 			}
@@ -192,7 +192,7 @@ public class MainCamera : MonoBehaviour
 				break;
 			}
 
-			deltaX = playerController.cachedTransform.position.z - cachedTransform.position.z;
+			deltaZ = playerController.cachedTransform.position.z - cachedTransform.position.z;
 			deltaY = Math.Abs(3.1f - cachedTransform.position.y);
 		}
 

@@ -67,8 +67,8 @@ namespace Runner.Music
 			}
 			// Advances the pickup chain and returns its index. Index 0 means the chain was broken,
 			// so the pitch starts again at 1.
-			float currentPitch = getCurrentPitch();
-			if (currentPitch == 0)
+			float chainIndex = getCoinChainIndex();
+			if (chainIndex == 0)
 			{
 				coinsSoundAudioSource.pitch = 1;
 			}
@@ -79,7 +79,7 @@ namespace Runner.Music
 				// pitch can end up slightly above 3.
 				if (coinsSoundAudioSource.pitch < 3)
 				{
-					coinsSoundAudioSource.pitch += currentPitch / 60;
+					coinsSoundAudioSource.pitch += chainIndex / 60;
 				}
 			}
 			coinsSoundAudioSource.PlayOneShot(soundsContainer.GetCoin);
@@ -87,10 +87,10 @@ namespace Runner.Music
 		}
 
 		/// <summary>
-		/// Returns the chain index, not a pitch. Pickups closer together than switchCoinClipLatency
+		/// Returns the chain index. Pickups closer together than switchCoinClipLatency
 		/// count up, and a longer gap resets the index to 0. Every call restarts the timing window.
 		/// </summary>
-		private int getCurrentPitch(bool switchToTheNext = true)
+		private int getCoinChainIndex(bool switchToTheNext = true)
 		{
 			float time = Time.time;
 			if (switchToTheNext && (time - lastGotCoinClipTime) < switchCoinClipLatency)
