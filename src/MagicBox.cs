@@ -119,8 +119,8 @@ public class MagicBox
 			list = new List<KeyValuePair<int, string>>();
 			foreach (MagicBoxItem boxItem in BoxItems) {
 				if (boxItem is СollectiblesReward) {
-					СollectiblesReward boxItemWheel = boxItem as СollectiblesReward;
-					if (boxItemWheel.Info.IsOpen) {
+					СollectiblesReward collectibles = boxItem as СollectiblesReward;
+					if (collectibles.Info.IsOpen) {
 						continue;
 					}
 				}

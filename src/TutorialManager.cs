@@ -157,9 +157,9 @@ public class TutorialManager : MonoBehaviour
     public static void Open()
     {
         DoubleCall = false;
-        var v = HelpScripts.GetChildren(GUIManager.sharedInstance.uiRoot.gameObject);
-        var a = HelpScripts.GetChildren(v[v.Count - 1]);
-        LastActive = NGUITools.AddChild(a[a.Count - 1], _Tips[checkPointNumber - 1].gameObject);
+        var rootChildren = HelpScripts.GetChildren(GUIManager.sharedInstance.uiRoot.gameObject);
+        var grandChildren = HelpScripts.GetChildren(rootChildren[rootChildren.Count - 1]);
+        LastActive = NGUITools.AddChild(grandChildren[grandChildren.Count - 1], _Tips[checkPointNumber - 1].gameObject);
     }
 
     void OnApplicationQuit()
