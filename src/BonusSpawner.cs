@@ -178,7 +178,7 @@ public class BonusSpawner : CollectedPlatfromObject, IReciveRaycastFromMovingObs
         float randomPoint =0f;
         while (arrProbs.Length > 0)
         {
-            randomPoint = UnityEngine.Random.value * 100;
+            randomPoint = UnityEngine.Random.value * MAX_PERCENT;
             // With percents 100 and 30 and a point of 50, only the 100 item qualifies; a point of
             // 20 lets both in.
             results = arrProbs.Where(x => x.occurancePersent >= randomPoint).ToArray();

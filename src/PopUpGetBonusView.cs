@@ -43,7 +43,7 @@ public class PopUpGetBonusView : MonoBehaviour
         _stopUpdate = false;
 
         Indicate.value = 0f;
-        _timeLeft = 10;
+        _timeLeft = _time;
 
         _stopUpdate = false;
         StartInvokeShowingMissionDone();
@@ -86,7 +86,7 @@ public class PopUpGetBonusView : MonoBehaviour
     public void ResetTime()
     {
         Indicate.value = 0f;
-        _timeLeft = 10;
+        _timeLeft = _time;
     }
 	
 	private void Update()
