@@ -23,7 +23,6 @@ public class PopUpGetBonusView : MonoBehaviour
 				 
     private static TweenPosition _tweenPosition;
 	private static bool _stopUpdate;
-	private bool HideInProcess;
 	private int _cost = 1;
 	private float _timeLeft = 10;
     private float _time = 10;
@@ -38,14 +37,13 @@ public class PopUpGetBonusView : MonoBehaviour
         // 10-second offer.
         Instance = this;
         ShowTime = true;
-        HideInProcess = false;
 
         _tweenPosition = TweenPosition;
         _tweenPosition.onFinished.Clear();
         _stopUpdate = false;
 
         Indicate.value = 0f;
-        _timeLeft = 10;
+        _timeLeft = _time;
 
         _stopUpdate = false;
         StartInvokeShowingMissionDone();
@@ -88,7 +86,7 @@ public class PopUpGetBonusView : MonoBehaviour
     public void ResetTime()
     {
         Indicate.value = 0f;
-        _timeLeft = 10;
+        _timeLeft = _time;
     }
 	
 	private void Update()
