@@ -46,7 +46,7 @@ public class DbHelper : MonoBehaviour
 
     public static string DbPath = string.Empty;
     public static string MissionXmLinString;
-    private static List<Tuple<string, string, string>> _bigBigQuery = new List<Tuple<string, string, string>>();
+    private static List<Tuple<string, string, string>> _pendingWrites = new List<Tuple<string, string, string>>();
 
     public static bool IsInit = false;
 
@@ -847,9 +847,9 @@ public class DbHelper : MonoBehaviour
         // Any key that contains "Weight" is read as a magic box reward. Subweight keys do not
         // match this because the check is case-sensitive. The prefix before "Weight" must also
         // have a Type row and an integer value.
-        var V1 = settingsList.Where(x => x.Key.Contains("Weight")).ToList();
+        var weightSettings = settingsList.Where(x => x.Key.Contains("Weight")).ToList();
         int countbonus = 0;
-        foreach (var weight in V1)
+        foreach (var weight in weightSettings)
         {
             var count = 0;
             var scount = string.Empty;
@@ -996,9 +996,9 @@ public class DbHelper : MonoBehaviour
     /// </summary>
     public static void SetGameAndPlayerSettings(string key, object value, Tables table = Tables.PlayerSettings)
     {
-        lock (_bigBigQuery)
+        lock (_pendingWrites)
         {
-            _bigBigQuery.Add(Tuple.Create(table.ToString(), key, Convert.ToString(value)));
+            _pendingWrites.Add(Tuple.Create(table.ToString(), key, Convert.ToString(value)));
         }
     }
 
@@ -1010,16 +1010,16 @@ public class DbHelper : MonoBehaviour
     /// </summary>
     public static void SaveInDb()
     {
-        lock (_bigBigQuery)
+        lock (_pendingWrites)
         {
-            var listToRemoveDuplicate = _bigBigQuery.Distinct().ToList();
+            var listToRemoveDuplicate = _pendingWrites.Distinct().ToList();
 
             foreach (var query in listToRemoveDuplicate)
             {
                 Connection.Execute("UPDATE " + query.Item1 + " SET Value = ? WHERE Key = ?", query.Item3, query.Item2);
             }
 
-            _bigBigQuery.Clear();
+            _pendingWrites.Clear();
         }
     }
 
@@ -1422,11 +1422,11 @@ public class DbHelper : MonoBehaviour
             InitDb();
         
         
-        TextAsset st = Resources.Load("db_struct") as TextAsset;
-        var textAsset = st.text;
+        TextAsset structAsset = Resources.Load("db_struct") as TextAsset;
+        var structScript = structAsset.text;
         try
         {
-            textAsset.Split(';').ToList().ForEach(x =>
+            structScript.Split(';').ToList().ForEach(x =>
             {
                 if (!string.IsNullOrEmpty(x))
                     Connection.Execute(x);
