@@ -86,7 +86,7 @@ public class DbHelper : MonoBehaviour
              return false;
 
         }
-        catch (Exception ex)
+        catch (Exception)
         {
             return false;
         }
@@ -124,7 +124,7 @@ public class DbHelper : MonoBehaviour
                       
                     });
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                 }
             }
@@ -145,7 +145,7 @@ public class DbHelper : MonoBehaviour
         {
             www = new WWW(url);
         }
-        catch(Exception ex)
+        catch(Exception)
         {
         }
         // This waits for completion or an error. The error check lets a failed request leave the
@@ -345,7 +345,6 @@ public class DbHelper : MonoBehaviour
 
         }
 
-        int countsubw = 0;
         var subweights = GetCoinsWeigths();
 
         foreach (var item in Settings.settings.bonusSettings.magicBoxSettings.MagicBoxRewards)
@@ -398,7 +397,6 @@ public class DbHelper : MonoBehaviour
                 }
 
 
-                countsubw++;
                 var newSubweight = new List<GameSetting>();
 
                 // The index and count produced here are dropped by the second Select, so only the
@@ -596,8 +594,7 @@ public class DbHelper : MonoBehaviour
 
         if (currentSale == null)
         {
-            SaleSetting newSetting = new SaleSetting();
-            newSetting = new SaleSetting()
+            SaleSetting newSetting = new SaleSetting()
             {
                 ItemName = Settings.activeSale.Sale.ItemName,
                 ItemDescription = Settings.activeSale.Sale.ItemDescription,
@@ -648,7 +645,6 @@ public class DbHelper : MonoBehaviour
             dbMigration = DBMigration;
         }
 
-        string destinationPath = string.Empty;
         // The loop leaves DbPath pointing at the last file in this list. The database file must
         // stay last.
         List<string> neededFiles = new List<string>
@@ -728,7 +724,7 @@ public class DbHelper : MonoBehaviour
             dbcon.Open();
             dbcon.Close();
         }
-        catch (Exception ex)
+        catch (Exception)
         {
         }
 
@@ -776,7 +772,6 @@ public class DbHelper : MonoBehaviour
             {
                 count++;
                 scount = count.ToString();
-                var result1 = name + scount + "Subweight";
 
 
 
@@ -826,7 +821,6 @@ public class DbHelper : MonoBehaviour
 
                     if (val == null)
                     {
-                        Type t = prop.PropertyType;
                         GameSetting newSetting = new GameSetting()
                             {Key = prop.Name, Value = string.Empty};
                         Connection.Insert(newSetting);
@@ -836,7 +830,7 @@ public class DbHelper : MonoBehaviour
                     prop.SetValue(setting.Value,
                         Convert.ChangeType(val.Value, prop.PropertyType), null);
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                 }
             }
@@ -848,7 +842,6 @@ public class DbHelper : MonoBehaviour
         // match this because the check is case-sensitive. The prefix before "Weight" must also
         // have a Type row and an integer value.
         var weightSettings = settingsList.Where(x => x.Key.Contains("Weight")).ToList();
-        int countbonus = 0;
         foreach (var weight in weightSettings)
         {
             var count = 0;
@@ -880,8 +873,6 @@ public class DbHelper : MonoBehaviour
                         Weight = int.Parse(wights[name][i].Value)
                     });
                 }
-
-                countbonus++;
 
             }
             // Rewards are appended, so loading twice without a reset duplicates them.
