@@ -363,7 +363,7 @@ public class UpdateManager : MonoBehaviour
 		counter2 = float.Parse (DbHelper.GetGameAndPlayerSettings ("k_resurrectionChanceProgress", DbHelper.Tables.PlayerSettings));
 		DataManager.playerState.ResurrectionChanceProgress = (counter2 > DataManager.playerState.ResurrectionChanceProgress) ? counter2 : DataManager.playerState.ResurrectionChanceProgress;
 
-		DbHelper.SaveNow("notSynchronized", (int)0, DbHelper.Tables.GameSetting);
+		DbHelper.SaveNow("notSynchronized", 0, DbHelper.Tables.GameSetting);
 
 		// Dependent systems reload from the freshly written tables; this must stay after all
 		// writes.
@@ -405,7 +405,7 @@ public class UpdateManager : MonoBehaviour
 				break;
 				case "1":
 					SavePlayerAchievement ();
-					DbHelper.SaveNow("notSynchronized", (int)0, DbHelper.Tables.GameSetting);
+					DbHelper.SaveNow("notSynchronized", 0, DbHelper.Tables.GameSetting);
 					notSynchedData = DbHelper.GetGameAndPlayerSettings ("notSynchronized", DbHelper.Tables.GameSetting);
 				break;
 				case "2":
@@ -432,7 +432,7 @@ public class UpdateManager : MonoBehaviour
 			// The data came from another device. Instead of merging, the user is asked to choose,
 			// and the flag is reset.
 			LoadScreenLogic.ShowSettingsPopUp = true;
-			DbHelper.SaveNow("notSynchronized", (int)0, DbHelper.Tables.GameSetting);
+			DbHelper.SaveNow("notSynchronized", 0, DbHelper.Tables.GameSetting);
 			notSynchedData = DbHelper.GetGameAndPlayerSettings ("notSynchronized", DbHelper.Tables.GameSetting);
 		}
 		if (SetSyncState != null)
@@ -573,7 +573,7 @@ public class UpdateManager : MonoBehaviour
 		// next matching download push it again.
 		if (String.IsNullOrEmpty(token))
 		{
-			DbHelper.SaveNow("notSynchronized", (int)1, DbHelper.Tables.GameSetting); // set to update db
+			DbHelper.SaveNow("notSynchronized", 1, DbHelper.Tables.GameSetting); // set to update db
 		}
 
 		Dictionary<string, string> post = new Dictionary<string, string>();
