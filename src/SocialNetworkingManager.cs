@@ -40,7 +40,7 @@ public sealed class SocialNetworkingManager : MonoBehaviour
 	private static List<UserInfo> invitableFriendsList = null;
 
 	private FriendItem m_sender;
-	private string[] _m_id;
+	private string[] _invitedIds;
 	public enum FacebookUserRequest
 	{
 		None,
@@ -598,8 +598,8 @@ public sealed class SocialNetworkingManager : MonoBehaviour
 	}
 	private void sendInvitationToFriend(string friendId, FriendItem sender, string msg)
 	{
-		_m_id = new[] { friendId };
-		sendInvitationToFriend(_m_id, sender, msg);
+		_invitedIds = new[] { friendId };
+		sendInvitationToFriend(_invitedIds, sender, msg);
 	}
 
 	private void sendInvitationToFriend(string[] friendId, FriendItem sender = null, string msg = null)
@@ -611,13 +611,13 @@ public sealed class SocialNetworkingManager : MonoBehaviour
 
 		// Only the latest sender is kept, and the callback reads the field rather than the
 		// argument.
-		_m_id = friendId;
+		_invitedIds = friendId;
 
 		m_sender = sender;
 
 		_isAanyOperationInProgress = true;
 		FB.AppRequest(
-			msg == null ? "Come play my awesome game!" : msg, _m_id,
+			msg == null ? "Come play my awesome game!" : msg, _invitedIds,
 			null,null,null,
 			"{\"challenge_score\":" + 2000 + "}",
 			"Invite Friend to Bike Rush", 

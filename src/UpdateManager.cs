@@ -93,7 +93,7 @@ public class UpdateManager : MonoBehaviour
 		// A fresh Facebook login fetches a token, and the token reply then triggers the download.
 		SocialNetworkingManager.OnFacebookLogin += SynchWithServerDown;
 
-		OnResponse += ToDO;
+		OnResponse += HandleResponse;
 
 		// With an existing session, local progress is pushed up first instead of pulled down.
 		if (!String.IsNullOrEmpty(FB.AccessToken))
@@ -441,7 +441,7 @@ public class UpdateManager : MonoBehaviour
 		}
 	}
 
-	private void ToDO(string str, int action)
+	private void HandleResponse(string str, int action)
 	{
 		switch (action) 
 		{
@@ -511,11 +511,11 @@ public class UpdateManager : MonoBehaviour
 			UserInfo friend = sourceFriendList.FirstOrDefault<UserInfo>(x => x.UserID.Equals(Result["fbid"]));
 			if (friend != null)
 			{
-				string tmpcounter = string.Empty;
+				string scoreText = string.Empty;
 
 				try
 				{
-					tmpcounter = userInfo ["k_highScore"].ToString ();
+					scoreText = userInfo ["k_highScore"].ToString ();
 				}
 				catch
 				{
@@ -523,7 +523,7 @@ public class UpdateManager : MonoBehaviour
 
 				int counter = 0;
 				// A missing or non-numeric score becomes 0.
-				int.TryParse(tmpcounter, out counter);
+				int.TryParse(scoreText, out counter);
 				friend.SetUserScore(counter);
 			}
 		}
