@@ -138,7 +138,7 @@ public class Stats : MonoBehaviour
         }
     }
     #endregion values
-    private static System.Timers.Timer t;
+    private static System.Timers.Timer notificationTimer;
 
     /// <summary>
     /// Sets the notification flag for ten minutes (600 * 1000 ms). The timer fires on a thread-pool
@@ -150,13 +150,13 @@ public class Stats : MonoBehaviour
         NotificationTimeEvent = true;
         // A timer still running from an earlier call is stopped, so only the newest one clears the
         // flag.
-        if (t != null)
-            t.Dispose();
-        t = new System.Timers.Timer();
-        t.AutoReset = false;
-        t.Elapsed += new System.Timers.ElapsedEventHandler(OffNotificationEvent);
-        t.Interval = 600 * 1000;
-        t.Start();
+        if (notificationTimer != null)
+            notificationTimer.Dispose();
+        notificationTimer = new System.Timers.Timer();
+        notificationTimer.AutoReset = false;
+        notificationTimer.Elapsed += new System.Timers.ElapsedEventHandler(OffNotificationEvent);
+        notificationTimer.Interval = 600 * 1000;
+        notificationTimer.Start();
     }
     public static void SendOnObstacleStatistics(string platformName, string obstacleName)
     {
@@ -190,7 +190,7 @@ public class Stats : MonoBehaviour
     /// <summary>
     /// Makes sure First_Crash is sent once per race. StartTimeEvents clears it.
     /// </summary>
-    private static bool FB = false;
+    private static bool firstCrashSent = false;
     public static bool NotificationTimeEvent = false;
     public static IStats Statistics;
 
@@ -360,8 +360,8 @@ public class Stats : MonoBehaviour
 
     private void FirstBlood()
     {
-        if (FB) return;
-        FB = true;
+        if (firstCrashSent) return;
+        firstCrashSent = true;
         FirstRespawnWatch.Stop();
         TimeSpan ts = FirstRespawnWatch.Elapsed;
         int x = EquilWithGeometricSeries(ts.Minutes);
@@ -385,7 +385,7 @@ public class Stats : MonoBehaviour
         RoundWatch.Reset();
         FirstRespawnWatch.Reset();
         playerInfoPerDie.Reset();
-        FB = false;
+        firstCrashSent = false;
         RoundWatch.Start();
         FirstRespawnWatch.Start();
 
