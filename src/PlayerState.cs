@@ -596,15 +596,15 @@ public class PlayerState {
         }
     }
 
-    int i;
+    int m_secondGame;
 	public bool SecondGame {
 		get {
 			// Any run started after a non-tutorial Prepare reports true.
-			return i > 0;
+			return m_secondGame > 0;
 		}
 		private set {
 			if (value) {
-				i = 1;
+				m_secondGame = 1;
 			}
 		}
 	}
@@ -680,12 +680,12 @@ public class PlayerState {
     }
 
     public bool UpdateHightScore() {
-        int tmp = (int) CurrentScores;
+        int score = (int) CurrentScores;
 
         // The score is truncated to int before the comparison, so a fractional gain alone never
         // sets a new high score.
-        if (highScore < tmp) {
-            highScore = tmp;
+        if (highScore < score) {
+            highScore = score;
             MissionManager.CallEvent(MissionManager.EventBeatHighScore);
             return true;
         }
