@@ -26,11 +26,11 @@ public class SaleInShop : MonoBehaviour
         var sale = Settings.activeSale.Sale;
         // DiscountPercentage is shown as stored, e.g. "20" becomes "-20%".
         DiscontLabel.text = "-" + sale.DiscountPercentage.ToString() + "%";
-        var t = (sale.EndTime - DateTime.Now).TotalHours;
+        var hoursLeft = (sale.EndTime - DateTime.Now).TotalHours;
         var day = (sale.EndTime - DateTime.Now).Days;
         // Same rule as the sale popup: whole days above 24 hours, otherwise a per-second
         // countdown.
-        if (t > 24)
+        if (hoursLeft > 24)
         {
             TimeLabel.text = day + (day > 1 ? " days " : " day ") +"left";
         }
@@ -52,12 +52,12 @@ public class SaleInShop : MonoBehaviour
     {
         while (true)
         {
-            var temp = Settings.activeSale.Sale.EndTime - System.DateTime.Now;
-            TimeLabel.text = temp > System.TimeSpan.Zero
+            var timeLeft = Settings.activeSale.Sale.EndTime - System.DateTime.Now;
+            TimeLabel.text = timeLeft > System.TimeSpan.Zero
                              ? string.Format("{0}:{1}:{2}",
-                                             temp.Hours,
-                                             temp.Minutes < 10 ? "0" + temp.Minutes : temp.Minutes.ToString (),
-                                             temp.Seconds < 10 ? "0" + temp.Seconds : temp.Seconds.ToString ())
+                                             timeLeft.Hours,
+                                             timeLeft.Minutes < 10 ? "0" + timeLeft.Minutes : timeLeft.Minutes.ToString (),
+                                             timeLeft.Seconds < 10 ? "0" + timeLeft.Seconds : timeLeft.Seconds.ToString ())
                              : "End!";
 
             yield return new WaitForSeconds(1.0f);

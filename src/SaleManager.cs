@@ -88,14 +88,14 @@ public class SaleManager : MonoBehaviour
         Settings.activeSale.Sale = _activeSale;
     }
 
-    private SaleItem CreateItemForSale(SaleSetting before)
+    private SaleItem CreateItemForSale(SaleSetting saleSetting)
     {
         // Any name not found among the players is treated as a bike.
-        bool isPlayer = Settings.settings.coinsPurchaseSettings.Players.Exists(x => x.Name == before.ItemName);
+        bool isPlayer = Settings.settings.coinsPurchaseSettings.Players.Exists(x => x.Name == saleSetting.ItemName);
 
         SaleItem item = new SaleItem
         {
-            Name = before.ItemName,
+            Name = saleSetting.ItemName,
             Type = isPlayer ? "Player" : "Bike"
         };
         return item;
