@@ -188,7 +188,7 @@ public class QueueObject
         System.Type type = typeof(GUIManager);
         object[] parameters = new object[1];
         System.Reflection.MethodInfo info = type.GetMethod(Name);
-        object retValue = info.Invoke(null, parameters);
+        info.Invoke(null, parameters);
 
         disabled = !((bool)parameters[0]);
     }

@@ -134,7 +134,6 @@ namespace Assets.Sources.Managers
         /// </summary>
         static long TimeForPush()
         {
-            var currentTime = DateTime.Now;
             var neededTime = new TimeSpan(10, 0, 0);
             return (long)neededTime.TotalSeconds;
            
