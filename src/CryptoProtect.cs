@@ -1,6 +1,6 @@
-// The mission settings file (MissionSettings.xml) is kept encrypted in the original game. By this
-// project's rule no cipher or decoder is written for it: DecryptFile returns the file's text as
-// it is, and EncryptFile writes the text as it is, so the file is plain XML here.
+// Stand-in for the cipher of the mission settings file (MissionSettings.xml): no cipher or decoder
+// is written for it. DecryptFile returns the file's text as it is, and EncryptFile writes the text
+// as it is, so the file is plain XML.
 using System.IO;
 
 /// <summary>

@@ -4,8 +4,8 @@ namespace Assets.Scripts.Shared
 {
     /// <summary>
     /// Hides Android's navigation bar so the game fills the screen. Only an Android device has
-    /// that bar: on any other platform DisableNavUI does nothing. The stand-in device has no
-    /// Android activity to ask, so on Android it only logs the request.
+    /// that bar: on any other platform DisableNavUI does nothing. No Android activity is there to
+    /// ask, so on Android it only logs the request.
     /// </summary>
     public static class HideAndroidSystemUI
     {
