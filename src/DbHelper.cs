@@ -46,7 +46,7 @@ public class DbHelper : MonoBehaviour
 
     public static string DbPath = string.Empty;
     public static string MissionXmLinString;
-    private static List<Tuple<string, string, string>> _bigBigQuery = new List<Tuple<string, string, string>>();
+    private static List<Tuple<string, string, string>> _pendingWrites = new List<Tuple<string, string, string>>();
 
     public static bool IsInit = false;
 
@@ -86,7 +86,7 @@ public class DbHelper : MonoBehaviour
              return false;
 
         }
-        catch (Exception ex)
+        catch (Exception)
         {
             return false;
         }
@@ -124,7 +124,7 @@ public class DbHelper : MonoBehaviour
                       
                     });
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                 }
             }
@@ -145,7 +145,7 @@ public class DbHelper : MonoBehaviour
         {
             www = new WWW(url);
         }
-        catch(Exception ex)
+        catch(Exception)
         {
         }
         // This waits for completion or an error. The error check lets a failed request leave the
@@ -345,7 +345,6 @@ public class DbHelper : MonoBehaviour
 
         }
 
-        int countsubw = 0;
         var subweights = GetCoinsWeigths();
 
         foreach (var item in Settings.settings.bonusSettings.magicBoxSettings.MagicBoxRewards)
@@ -398,7 +397,6 @@ public class DbHelper : MonoBehaviour
                 }
 
 
-                countsubw++;
                 var newSubweight = new List<GameSetting>();
 
                 // The index and count produced here are dropped by the second Select, so only the
@@ -596,8 +594,7 @@ public class DbHelper : MonoBehaviour
 
         if (currentSale == null)
         {
-            SaleSetting newSetting = new SaleSetting();
-            newSetting = new SaleSetting()
+            SaleSetting newSetting = new SaleSetting()
             {
                 ItemName = Settings.activeSale.Sale.ItemName,
                 ItemDescription = Settings.activeSale.Sale.ItemDescription,
@@ -648,7 +645,6 @@ public class DbHelper : MonoBehaviour
             dbMigration = DBMigration;
         }
 
-        string destinationPath = string.Empty;
         // The loop leaves DbPath pointing at the last file in this list. The database file must
         // stay last.
         List<string> neededFiles = new List<string>
@@ -728,7 +724,7 @@ public class DbHelper : MonoBehaviour
             dbcon.Open();
             dbcon.Close();
         }
-        catch (Exception ex)
+        catch (Exception)
         {
         }
 
@@ -776,7 +772,6 @@ public class DbHelper : MonoBehaviour
             {
                 count++;
                 scount = count.ToString();
-                var result1 = name + scount + "Subweight";
 
 
 
@@ -826,7 +821,6 @@ public class DbHelper : MonoBehaviour
 
                     if (val == null)
                     {
-                        Type t = prop.PropertyType;
                         GameSetting newSetting = new GameSetting()
                             {Key = prop.Name, Value = string.Empty};
                         Connection.Insert(newSetting);
@@ -836,7 +830,7 @@ public class DbHelper : MonoBehaviour
                     prop.SetValue(setting.Value,
                         Convert.ChangeType(val.Value, prop.PropertyType), null);
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                 }
             }
@@ -847,9 +841,8 @@ public class DbHelper : MonoBehaviour
         // Any key that contains "Weight" is read as a magic box reward. Subweight keys do not
         // match this because the check is case-sensitive. The prefix before "Weight" must also
         // have a Type row and an integer value.
-        var V1 = settingsList.Where(x => x.Key.Contains("Weight")).ToList();
-        int countbonus = 0;
-        foreach (var weight in V1)
+        var weightSettings = settingsList.Where(x => x.Key.Contains("Weight")).ToList();
+        foreach (var weight in weightSettings)
         {
             var count = 0;
             var scount = string.Empty;
@@ -880,8 +873,6 @@ public class DbHelper : MonoBehaviour
                         Weight = int.Parse(wights[name][i].Value)
                     });
                 }
-
-                countbonus++;
 
             }
             // Rewards are appended, so loading twice without a reset duplicates them.
@@ -996,9 +987,9 @@ public class DbHelper : MonoBehaviour
     /// </summary>
     public static void SetGameAndPlayerSettings(string key, object value, Tables table = Tables.PlayerSettings)
     {
-        lock (_bigBigQuery)
+        lock (_pendingWrites)
         {
-            _bigBigQuery.Add(Tuple.Create(table.ToString(), key, Convert.ToString(value)));
+            _pendingWrites.Add(Tuple.Create(table.ToString(), key, Convert.ToString(value)));
         }
     }
 
@@ -1010,16 +1001,16 @@ public class DbHelper : MonoBehaviour
     /// </summary>
     public static void SaveInDb()
     {
-        lock (_bigBigQuery)
+        lock (_pendingWrites)
         {
-            var listToRemoveDuplicate = _bigBigQuery.Distinct().ToList();
+            var listToRemoveDuplicate = _pendingWrites.Distinct().ToList();
 
             foreach (var query in listToRemoveDuplicate)
             {
                 Connection.Execute("UPDATE " + query.Item1 + " SET Value = ? WHERE Key = ?", query.Item3, query.Item2);
             }
 
-            _bigBigQuery.Clear();
+            _pendingWrites.Clear();
         }
     }
 
@@ -1422,11 +1413,11 @@ public class DbHelper : MonoBehaviour
             InitDb();
         
         
-        TextAsset st = Resources.Load("db_struct") as TextAsset;
-        var textAsset = st.text;
+        TextAsset structAsset = Resources.Load("db_struct") as TextAsset;
+        var structScript = structAsset.text;
         try
         {
-            textAsset.Split(';').ToList().ForEach(x =>
+            structScript.Split(';').ToList().ForEach(x =>
             {
                 if (!string.IsNullOrEmpty(x))
                     Connection.Execute(x);

@@ -93,7 +93,7 @@ public class UpdateManager : MonoBehaviour
 		// A fresh Facebook login fetches a token, and the token reply then triggers the download.
 		SocialNetworkingManager.OnFacebookLogin += SynchWithServerDown;
 
-		OnResponse += ToDO;
+		OnResponse += HandleResponse;
 
 		// With an existing session, local progress is pushed up first instead of pulled down.
 		if (!String.IsNullOrEmpty(FB.AccessToken))
@@ -363,7 +363,7 @@ public class UpdateManager : MonoBehaviour
 		counter2 = float.Parse (DbHelper.GetGameAndPlayerSettings ("k_resurrectionChanceProgress", DbHelper.Tables.PlayerSettings));
 		DataManager.playerState.ResurrectionChanceProgress = (counter2 > DataManager.playerState.ResurrectionChanceProgress) ? counter2 : DataManager.playerState.ResurrectionChanceProgress;
 
-		DbHelper.SaveNow("notSynchronized", (int)0, DbHelper.Tables.GameSetting);
+		DbHelper.SaveNow("notSynchronized", 0, DbHelper.Tables.GameSetting);
 
 		// Dependent systems reload from the freshly written tables; this must stay after all
 		// writes.
@@ -405,7 +405,7 @@ public class UpdateManager : MonoBehaviour
 				break;
 				case "1":
 					SavePlayerAchievement ();
-					DbHelper.SaveNow("notSynchronized", (int)0, DbHelper.Tables.GameSetting);
+					DbHelper.SaveNow("notSynchronized", 0, DbHelper.Tables.GameSetting);
 					notSynchedData = DbHelper.GetGameAndPlayerSettings ("notSynchronized", DbHelper.Tables.GameSetting);
 				break;
 				case "2":
@@ -432,7 +432,7 @@ public class UpdateManager : MonoBehaviour
 			// The data came from another device. Instead of merging, the user is asked to choose,
 			// and the flag is reset.
 			LoadScreenLogic.ShowSettingsPopUp = true;
-			DbHelper.SaveNow("notSynchronized", (int)0, DbHelper.Tables.GameSetting);
+			DbHelper.SaveNow("notSynchronized", 0, DbHelper.Tables.GameSetting);
 			notSynchedData = DbHelper.GetGameAndPlayerSettings ("notSynchronized", DbHelper.Tables.GameSetting);
 		}
 		if (SetSyncState != null)
@@ -441,7 +441,7 @@ public class UpdateManager : MonoBehaviour
 		}
 	}
 
-	private void ToDO(string str, int action)
+	private void HandleResponse(string str, int action)
 	{
 		switch (action) 
 		{
@@ -511,11 +511,11 @@ public class UpdateManager : MonoBehaviour
 			UserInfo friend = sourceFriendList.FirstOrDefault<UserInfo>(x => x.UserID.Equals(Result["fbid"]));
 			if (friend != null)
 			{
-				string tmpcounter = string.Empty;
+				string scoreText = string.Empty;
 
 				try
 				{
-					tmpcounter = userInfo ["k_highScore"].ToString ();
+					scoreText = userInfo ["k_highScore"].ToString ();
 				}
 				catch
 				{
@@ -523,7 +523,7 @@ public class UpdateManager : MonoBehaviour
 
 				int counter = 0;
 				// A missing or non-numeric score becomes 0.
-				int.TryParse(tmpcounter, out counter);
+				int.TryParse(scoreText, out counter);
 				friend.SetUserScore(counter);
 			}
 		}
@@ -573,7 +573,7 @@ public class UpdateManager : MonoBehaviour
 		// next matching download push it again.
 		if (String.IsNullOrEmpty(token))
 		{
-			DbHelper.SaveNow("notSynchronized", (int)1, DbHelper.Tables.GameSetting); // set to update db
+			DbHelper.SaveNow("notSynchronized", 1, DbHelper.Tables.GameSetting); // set to update db
 		}
 
 		Dictionary<string, string> post = new Dictionary<string, string>();
