@@ -318,7 +318,7 @@ namespace Runner.Missions
         {
             // Target = min(coefficient * (multiplier - 1) + offset, max). With coefficient 50,
             // multiplier 3 and offset 100, the target is 200.
-            float val = (Mathf.Min((missionCoefficient * (DataManager.playerState.PlayerLevel - 1) + (float)missionOffset), (float)missionMaxValue));
+            float val = (Mathf.Min((missionCoefficient * (DataManager.playerState.PlayerLevel - 1) + missionOffset), missionMaxValue));
             // Targets above 100 go through HelpScripts.RoundToDecimal. Targets at or below 100 are
             // truncated, so 7.9 becomes 7.
             if (val > 100)

@@ -460,13 +460,13 @@ namespace Runner.Missions
         {
             // Progress bar fraction, e.g. 2 of 4 completions gives 0.5. The threshold is never
             // zero because it starts at 3 and only rises.
-            prevValueMissionProgressBar = (float)GetCurrentCountMissionToNewMultipler() / (float)GetCountMissionToNewPlayerLevel();
+            prevValueMissionProgressBar = (float)GetCurrentCountMissionToNewMultipler() / GetCountMissionToNewPlayerLevel();
         }
 
         void OnPlay()
         {
             activeMissionAtStart = new List<Mission>(GetActiveMissionList());
-            prevValueMissionProgressBar = (float)GetCurrentCountMissionToNewMultipler() / (float)GetCountMissionToNewPlayerLevel();
+            prevValueMissionProgressBar = (float)GetCurrentCountMissionToNewMultipler() / GetCountMissionToNewPlayerLevel();
         }
 
         /// <summary>
