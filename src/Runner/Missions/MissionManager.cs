@@ -409,7 +409,7 @@ namespace Runner.Missions
                     document.LoadXml(DbHelper.MissionXmLinString);
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
 
             }
@@ -572,11 +572,8 @@ namespace Runner.Missions
             else
                 workMissionList = coolDownMissions;
 
-            int sleepCount = 0;
             while (true)
             {
-                sleepCount++;
-
                 randomMissionIndex = UnityEngine.Random.Range(0, workMissionList.Count);
                 // An auto-run mission gets a fresh target and a baseline before the check. If it
                 // would be complete immediately, it is redrawn, unless it is the only candidate or
@@ -598,7 +595,7 @@ namespace Runner.Missions
                 // draw was rejected.
                 if (++loopCount >= workMissionList.Count)
                 {
-                    var workMissionListClone = new List<Mission>();
+                    List<Mission> workMissionListClone;
 
                     // Keeps non-auto-run missions and auto-run missions that still have something
                     // to do. Operator precedence groups this as (autoRun && !complete) ||
