@@ -21,8 +21,8 @@ namespace Runner.Missions
                 File.Create(filePath).Close();
             }
 
-            XmlNode prot = mXmlDoc.CreateElement("MissionList");
-            mXmlDoc.AppendChild(prot);
+            XmlNode rootNode = mXmlDoc.CreateElement("MissionList");
+            mXmlDoc.AppendChild(rootNode);
 
             string missionDescription;
             int missionEnableLevel;
@@ -38,7 +38,7 @@ namespace Runner.Missions
             {
                 item.Value.GetMissionBalanceVariable(out missionDescription, out missionEnableLevel, out missionCoefficient, out missionOffset, out missionMaxValue, out missionPriceSkipe, out missionPriceOffset, out missionMaxCoolDown, out missionAutoRun);
                 XmlElement mission = mXmlDoc.CreateElement("Mission");
-                prot.AppendChild(mission);
+                rootNode.AppendChild(mission);
                 mission.SetAttribute("id", item.Value.GetMissionID());
 
                 XmlElement desc = mXmlDoc.CreateElement("missionDescription");
