@@ -129,7 +129,7 @@ namespace Runner.UI
 			if (listUsers != null)
 			{
 				// Users are unique by id and image name together.
-				listUsers = HelpScripts.DistinctBy(listUsers, x => new fo<string, string>(x.UserID, x.ImageName)).ToList();
+				listUsers = HelpScripts.DistinctBy(listUsers, x => new PairKey<string, string>(x.UserID, x.ImageName)).ToList();
 			}
 			else
 				return;

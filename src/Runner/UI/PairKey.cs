@@ -6,12 +6,12 @@ namespace Runner.UI
     /// A pair used as a key: two pairs are equal when both of their values are equal, so
     /// HelpScripts.DistinctBy can keep users unique by two fields together.
     /// </summary>
-    public class fo<T1, T2>
+    public class PairKey<T1, T2>
     {
         private readonly T1 first;
         private readonly T2 second;
 
-        public fo(T1 first, T2 second)
+        public PairKey(T1 first, T2 second)
         {
             this.first = first;
             this.second = second;
@@ -19,7 +19,7 @@ namespace Runner.UI
 
         public override bool Equals(object obj)
         {
-            fo<T1, T2> other = obj as fo<T1, T2>;
+            PairKey<T1, T2> other = obj as PairKey<T1, T2>;
             return other != null
                 && EqualityComparer<T1>.Default.Equals(first, other.first)
                 && EqualityComparer<T2>.Default.Equals(second, other.second);
