@@ -257,7 +257,7 @@ namespace Runner.UI
             GameManager.OnRestart += ResetAfterRestart;
             GameManager.OnDiscardSave += ClearMultiplerColor;
             GameManager.OnGameFinished += ClearMultiplerColor;
-            MissionManager.EventCollectCoin += Blum_blum;
+            MissionManager.EventCollectCoin += PlayBagCoinsScale;
             PrizeCoins.CollectPrize += ResetBagCoinsProgressBarWithAnimation;
             PrizeCoins.LosePrize += ResetBagCoinsProgressBarWithAnimation;
             PrizeCoins.CollectPrize += ShowCoinDPS;
@@ -307,7 +307,7 @@ namespace Runner.UI
             prTwr.Play();
         }
 
-        void Blum_blum()
+        void PlayBagCoinsScale()
         {
             if (!Reset)
             {
@@ -320,7 +320,7 @@ namespace Runner.UI
             GameManager.OnRestart -= ResetAfterRestart;
             GameManager.OnDiscardSave -= ClearMultiplerColor;
             GameManager.OnGameFinished -= ClearMultiplerColor;
-            MissionManager.EventCollectCoin -= Blum_blum;
+            MissionManager.EventCollectCoin -= PlayBagCoinsScale;
             PrizeCoins.CollectPrize -= ResetBagCoinsProgressBarWithAnimation;
             PrizeCoins.LosePrize -= ResetBagCoinsProgressBarWithAnimation;
             PrizeCoins.CollectPrize -= ShowCoinDPS;
