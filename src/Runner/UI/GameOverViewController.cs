@@ -173,8 +173,8 @@ namespace Runner.UI
 				// On level-up the set is shown as complete. The count and multiplier are taken
 				// minus one because the manager has already moved to the next level. Example: if 4
 				// missions are needed now, the label reads "3 OF 3".
-				int kps = MissionManager.sharedInstance.GetCountMissionToNewPlayerLevel() - 1;
-				gameOverView.labelProgressMissionSet.text = "[b]" + kps + " OF " + kps  + " COMPLETE";
+				int setMissionCount = MissionManager.sharedInstance.GetCountMissionToNewPlayerLevel() - 1;
+				gameOverView.labelProgressMissionSet.text = "[b]" + setMissionCount + " OF " + setMissionCount  + " COMPLETE";
 				gameOverView.labelCurrentMultipler.text = "[b]x" + (DataManager.playerState.PlayerMultiplier - 1).ToString(); 
 
 				// add listener

@@ -108,12 +108,12 @@ namespace Runner.UI
 
                 if (item == null)
                 {
-                    var update = new InvitableFriendsList
+                    var newRow = new InvitableFriendsList
                     {
                         Key = hash,
                         Value = System.DateTime.Now.ToString()
                     };
-                    DbHelper.Connection.Insert(update);
+                    DbHelper.Connection.Insert(newRow);
                 }
                 else
                 {
@@ -180,7 +180,7 @@ namespace Runner.UI
 
         public void LoadLeaderboard()
         {
-            bool flag = false;
+            bool somethingNotReady = false;
             var currentPlace = 0;
 
             // The list is shuffled in place, so each rebuild shows a different selection of at
@@ -238,7 +238,7 @@ namespace Runner.UI
                         // A missing avatar is marked as an error so that UpdateUnloadedImage
                         // fetches it again, and the coroutine below polls for it.
                         AllowForInviteFriends[i].ImageState = Social.CalvevelFacebook.UserInfo.UserInfoState.IS_ERROR;
-                        flag = true;
+                        somethingNotReady = true;
 
                     }
                     friendItem.userInfo = AllowForInviteFriends[i];
@@ -246,7 +246,7 @@ namespace Runner.UI
                     friendList.Add(friendItem);
                 
             }
-            if (flag)
+            if (somethingNotReady)
             {
                 SocialNetworkingManager.UpdateUnloadedImage();
                 StartCoroutine("UpdateProfileImageCorutinue");
