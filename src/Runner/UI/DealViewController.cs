@@ -92,7 +92,7 @@ using Social.CalvevelFacebook;
             IAPShopItemBase itemBase;
             foreach (var item in shopItemsList)
             {
-                itemBase = (item as IAPShopItemBase);
+                itemBase = item;
 			
                 if (itemBase is DealsItem)
                     (itemBase as DealsItem).Init(Settings.settings.RewardSettings.Find(x => x.InAppId == itemBase.InAppID));

@@ -152,7 +152,7 @@ namespace Runner.UI
 				}
 				else
 				{
-					item.scoreLabel.text = ((UserInfo)listUsers[i]).GetUserScore().ToString();
+					item.scoreLabel.text = listUsers[i].GetUserScore().ToString();
 				}
 				
 				item.SetNumber(++countReady);
@@ -169,7 +169,7 @@ namespace Runner.UI
 				              listUsers[i].UserLastName.Substring (0, 1) + "." 
 				              : string.Empty));
 				
-				item.id = ((UserInfo)listUsers[i]).UserID;
+				item.id = listUsers[i].UserID;
 
 				if (listUsers[i] as PlayerInfo != null)
 					item.SetLabelColor(GUIManager.sharedInstance.labelFriendItemSelfColor);
@@ -212,7 +212,7 @@ namespace Runner.UI
 		/// </summary>
 		private IEnumerator UpdateProfileImageCorutinue()
 		{
-			bool isAnyImageEmpty = false;
+			bool isAnyImageEmpty;
 			do
 			{
 				isAnyImageEmpty = false;

@@ -210,7 +210,7 @@ namespace Runner.UI
 		{
 			// This is the completed fraction toward the next multiplier, for example 2 / 4 = 0.5.
 			// The divisor comes from the manager, and a zero count is not handled here.
-			float value = (float)MissionManager.sharedInstance.GetCurrentCountMissionToNewMultipler() / (float)MissionManager.sharedInstance.GetCountMissionToNewPlayerLevel();
+			float value = (float)MissionManager.sharedInstance.GetCurrentCountMissionToNewMultipler() / MissionManager.sharedInstance.GetCountMissionToNewPlayerLevel();
 
 			// make animation
 			if(!MissionManager.sharedInstance.haveChange)

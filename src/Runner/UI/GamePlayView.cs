@@ -450,7 +450,7 @@ namespace Runner.UI
                 // Seconds since the pause ended, truncated, counted down from 3: after 0.4 s this
                 // is 3, after 1.2 s it is 2, after 2.9 s it is 1, and from 3.0 s it is 0. Real
                 // time is used because game time may be frozen while paused.
-                Int32 counting = (Int32)(3 - (Int32)(Time.realtimeSinceStartup - _pauseTime));
+                Int32 counting = 3 - (Int32)(Time.realtimeSinceStartup - _pauseTime);
 
                 // Reaching zero hides the counter and triggers the game resume, so the resume
                 // happens only once, from here or from a back action.
