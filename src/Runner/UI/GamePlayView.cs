@@ -36,7 +36,6 @@ namespace Runner.UI
         private static UISprite _coinsBag;
 
         public UISprite coinsLight;
-        private static UISprite _coinsLight;
 
         public CircleProgressBar spriteDoubleScore;
         public CircleProgressBar spriteHighJump;
@@ -124,7 +123,6 @@ namespace Runner.UI
             _coinPrizeName = new List<string>(){"Tiny Bag", "Small Bag", "Regular Bag", "Big Bag", "Giant Bag", "Monstrous Bag","Tremendous Bag","Botomless Bag"};
             _coinsBag = coinsBag;
             _coinsBagProgress = coinsBagProgress;
-            _coinsLight = coinsLight;
             var coinsBagScripts = coinsBag.GetComponents<TweenScale>();
             BagCoinsScale = coinsBagScripts[0];
             CoinsMoveOut = coinsBagScripts[1];
