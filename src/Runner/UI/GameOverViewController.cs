@@ -285,7 +285,7 @@ namespace Runner.UI
 		}
 		#endregion
 
-		#region Destroy nad Delegate
+		#region Destroy and Delegate
 		public override void viewWillDisAppear ()
 		{
 			base.viewWillDisAppear ();

@@ -723,8 +723,8 @@ namespace Runner.UI
         }
 
         /// <summary>
-        /// Matches are made by column. The shown code never reads activeBonus.activeSelf, so
-        /// inactive timers in the same column also pass.
+        /// Matches are made by column. activeBonus.activeSelf is not checked, so inactive timers
+        /// in the same column also pass.
         /// </summary>
         private bool IsNeedUpdateBonusHeight(CircleProgressBar currentBonus, CircleProgressBar activeBonus)
         {
