@@ -67,7 +67,7 @@ namespace Runner.UI
         public void OpenBuyedBike()
         {
             // A bike without an ability shows as the normal display does, without upgrade and stars.
-            if (IsCurrentBikeHasAbility())
+            if (IsCurrentBikeWithoutAbility())
             {
                 UpdateDisplayBikeAbilityProgress();
                 return;
@@ -131,7 +131,7 @@ namespace Runner.UI
         {
             StopBikeAbilityTweens();
             
-            if (!IsCurrentBikeHasAbility())
+            if (!IsCurrentBikeWithoutAbility())
             {
                 // When the skin is not owned, the star bar shows zero grades and no upgrade
                 // button.
@@ -295,7 +295,7 @@ namespace Runner.UI
             return _upgradeCost;
         }
 
-        private bool IsCurrentBikeHasAbility()
+        private bool IsCurrentBikeWithoutAbility()
         {
             // This returns true when the ability name is empty.
             return string.IsNullOrEmpty(bikeScroll.GetCurrentScrollElement().Ability.AbilityName);

@@ -97,15 +97,15 @@ using Social.CalvevelFacebook;
                 if (itemBase is DealsItem)
                     (itemBase as DealsItem).Init(Settings.settings.RewardSettings.Find(x => x.InAppId == itemBase.InAppID));
 			
-                IAPProduct productKey;
+                IAPProduct product;
                 // Products are keyed by the bundle-qualified id, not the bare InAppID.
-                productsDict.TryGetValue(PurchaseManager.getIdNameWithBundle(itemBase.InAppID), out productKey);
+                productsDict.TryGetValue(PurchaseManager.getIdNameWithBundle(itemBase.InAppID), out product);
                 // An item with no product or no price keeps its old labels and an empty Price,
                 // which disables its buy button on appear.
-                if (productKey == null || String.IsNullOrEmpty(productKey.price))
+                if (product == null || String.IsNullOrEmpty(product.price))
                     continue;		
-                itemBase.SetPrice(productKey.price);
-                itemBase.SetDescription(productKey.description);
+                itemBase.SetPrice(product.price);
+                itemBase.SetDescription(product.description);
             }
         }
 
