@@ -42,7 +42,7 @@ namespace Runner.UI
         public TweenPosition tweensTopMenu;
         public TweenPosition tweensBottomMenu;
         /// <summary>
-        /// Neither move flag is read in the shown members, and Awake and OnApplicationFocus are
+        /// Neither move flag is read, and Awake and OnApplicationFocus are
         /// empty.
         /// </summary>
         private bool move = true;
