@@ -173,8 +173,8 @@ namespace Runner.UI
 				// On level-up the set is shown as complete. The count and multiplier are taken
 				// minus one because the manager has already moved to the next level. Example: if 4
 				// missions are needed now, the label reads "3 OF 3".
-				int kps = MissionManager.sharedInstance.GetCountMissionToNewPlayerLevel() - 1;
-				gameOverView.labelProgressMissionSet.text = "[b]" + kps + " OF " + kps  + " COMPLETE";
+				int setMissionCount = MissionManager.sharedInstance.GetCountMissionToNewPlayerLevel() - 1;
+				gameOverView.labelProgressMissionSet.text = "[b]" + setMissionCount + " OF " + setMissionCount  + " COMPLETE";
 				gameOverView.labelCurrentMultipler.text = "[b]x" + (DataManager.playerState.PlayerMultiplier - 1).ToString(); 
 
 				// add listener
@@ -210,7 +210,7 @@ namespace Runner.UI
 		{
 			// This is the completed fraction toward the next multiplier, for example 2 / 4 = 0.5.
 			// The divisor comes from the manager, and a zero count is not handled here.
-			float value = (float)MissionManager.sharedInstance.GetCurrentCountMissionToNewMultipler() / (float)MissionManager.sharedInstance.GetCountMissionToNewPlayerLevel();
+			float value = (float)MissionManager.sharedInstance.GetCurrentCountMissionToNewMultipler() / MissionManager.sharedInstance.GetCountMissionToNewPlayerLevel();
 
 			// make animation
 			if(!MissionManager.sharedInstance.haveChange)
@@ -285,7 +285,7 @@ namespace Runner.UI
 		}
 		#endregion
 
-		#region Destroy nad Delegate
+		#region Destroy and Delegate
 		public override void viewWillDisAppear ()
 		{
 			base.viewWillDisAppear ();

@@ -36,7 +36,6 @@ namespace Runner.UI
         private static UISprite _coinsBag;
 
         public UISprite coinsLight;
-        private static UISprite _coinsLight;
 
         public CircleProgressBar spriteDoubleScore;
         public CircleProgressBar spriteHighJump;
@@ -124,7 +123,6 @@ namespace Runner.UI
             _coinPrizeName = new List<string>(){"Tiny Bag", "Small Bag", "Regular Bag", "Big Bag", "Giant Bag", "Monstrous Bag","Tremendous Bag","Botomless Bag"};
             _coinsBag = coinsBag;
             _coinsBagProgress = coinsBagProgress;
-            _coinsLight = coinsLight;
             var coinsBagScripts = coinsBag.GetComponents<TweenScale>();
             BagCoinsScale = coinsBagScripts[0];
             CoinsMoveOut = coinsBagScripts[1];
@@ -257,7 +255,7 @@ namespace Runner.UI
             GameManager.OnRestart += ResetAfterRestart;
             GameManager.OnDiscardSave += ClearMultiplerColor;
             GameManager.OnGameFinished += ClearMultiplerColor;
-            MissionManager.EventCollectCoin += Blum_blum;
+            MissionManager.EventCollectCoin += PlayBagCoinsScale;
             PrizeCoins.CollectPrize += ResetBagCoinsProgressBarWithAnimation;
             PrizeCoins.LosePrize += ResetBagCoinsProgressBarWithAnimation;
             PrizeCoins.CollectPrize += ShowCoinDPS;
@@ -307,7 +305,7 @@ namespace Runner.UI
             prTwr.Play();
         }
 
-        void Blum_blum()
+        void PlayBagCoinsScale()
         {
             if (!Reset)
             {
@@ -320,7 +318,7 @@ namespace Runner.UI
             GameManager.OnRestart -= ResetAfterRestart;
             GameManager.OnDiscardSave -= ClearMultiplerColor;
             GameManager.OnGameFinished -= ClearMultiplerColor;
-            MissionManager.EventCollectCoin -= Blum_blum;
+            MissionManager.EventCollectCoin -= PlayBagCoinsScale;
             PrizeCoins.CollectPrize -= ResetBagCoinsProgressBarWithAnimation;
             PrizeCoins.LosePrize -= ResetBagCoinsProgressBarWithAnimation;
             PrizeCoins.CollectPrize -= ShowCoinDPS;
@@ -450,7 +448,7 @@ namespace Runner.UI
                 // Seconds since the pause ended, truncated, counted down from 3: after 0.4 s this
                 // is 3, after 1.2 s it is 2, after 2.9 s it is 1, and from 3.0 s it is 0. Real
                 // time is used because game time may be frozen while paused.
-                Int32 counting = (Int32)(3 - (Int32)(Time.realtimeSinceStartup - _pauseTime));
+                Int32 counting = 3 - (Int32)(Time.realtimeSinceStartup - _pauseTime);
 
                 // Reaching zero hides the counter and triggers the game resume, so the resume
                 // happens only once, from here or from a back action.
@@ -725,8 +723,8 @@ namespace Runner.UI
         }
 
         /// <summary>
-        /// Matches are made by column. The shown code never reads activeBonus.activeSelf, so
-        /// inactive timers in the same column also pass.
+        /// Matches are made by column. activeBonus.activeSelf is not checked, so inactive timers
+        /// in the same column also pass.
         /// </summary>
         private bool IsNeedUpdateBonusHeight(CircleProgressBar currentBonus, CircleProgressBar activeBonus)
         {
