@@ -67,14 +67,14 @@ using Runner.Music;
         }
 
         /// <summary>
-        /// DbHelper overwrites messageCount, so the value taken from wish.Count is never used. A
+        /// DbHelper sets messageCount to the amount of the purchase it picks for the wish. A
         /// count of 0 yields an empty string, which makes showNotEngoughMoneyPopUp show nothing and
         /// return null.
         /// </summary>
         public static string GetNotEngoughText(WhatUserWant wish)
         {
             var messageWhat = wish.Type.ToString().ToLower();
-            var messageCount = wish.Count;
+            int messageCount;
             DbHelper.GetAppropriateIdForPurchase(wish, out messageCount);
             if (messageCount == 0)
             {

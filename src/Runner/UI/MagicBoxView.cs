@@ -215,7 +215,7 @@ namespace Runner.UI
             }
             else if (countItem != null)
             {
-                string itemType = string.Empty;
+                string itemType;
 
                 if (countItem.Name.Contains("Wrench"))
                 {

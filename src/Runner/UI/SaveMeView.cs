@@ -125,9 +125,7 @@ namespace Runner.UI
 
         IEnumerator RadialProgress()
         {
-            Stopwatch stopWatch = new Stopwatch();
-            stopWatch.Start();
-            string timerValue = string.Empty;
+            string timerValue;
 
             while (Progress > 0f)
             {
@@ -162,12 +160,6 @@ namespace Runner.UI
                 }
                 yield return 0;
             }
-            stopWatch.Stop();
-            TimeSpan ts = stopWatch.Elapsed;
-            string elapsedTime = String.Format("{0:00}:{1:00}:{2:00}.{3:00}",
-                ts.Hours, ts.Minutes, ts.Seconds,
-                ts.Milliseconds / 10);
-          
             // When the bar runs out any active popup is popped before the save is cancelled.
             if (GUIManager.activePopUp != null)
             {
@@ -237,16 +229,7 @@ namespace Runner.UI
 
         public void SaveCriticalPrefs()
         {
-            Stopwatch stopWatch = new Stopwatch();
-            stopWatch.Start();
-
             DbHelper.SaveInDb();
-            
-            stopWatch.Stop();
-            TimeSpan ts = stopWatch.Elapsed;
-            string elapsedTime = String.Format("{0:00}:{1:00}:{2:00}.{3:00}",
-                                               ts.Hours, ts.Minutes, ts.Seconds,
-                                               ts.Milliseconds / 10);
         }
     }
 }

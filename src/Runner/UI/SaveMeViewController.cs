@@ -156,8 +156,7 @@ namespace Runner.UI
         public int IncreasemRescurationPurchasePrice()
         {
 
-            int answ = DataManager.playerState.RescurationPurchasePrice++;
-            return answ;
+            return DataManager.playerState.RescurationPurchasePrice++;
         }
 
 
@@ -339,7 +338,7 @@ namespace Runner.UI
         }
         private bool IsRespawnForInviteAvaible()
         {
-            DateTime dt = DateTime.Now;
+            DateTime dt;
             // If the date is missing or badly formatted, dt becomes DateTime.MinValue, so the day
             // has passed and inviting is allowed.
             DateTime.TryParseExact(DbHelper.GetGameAndPlayerSettings("LastIviteDate",DbHelper.Tables.PlayerSettings), "dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture, DateTimeStyles.None, out dt);

@@ -54,7 +54,7 @@ namespace Runner.UI
             GUIManager.sharedInstance.ShowLoadingScreen();
             DbHelper.SaveNow("notSynchronized", 2, DbHelper.Tables.GameSetting);
             UpdateManager.sharedInstance.SetThisApplicationIDLikeMain();
-            var x = DbHelper.GetGameAndPlayerSettings("notSynchronized", DbHelper.Tables.GameSetting);
+            DbHelper.GetGameAndPlayerSettings("notSynchronized", DbHelper.Tables.GameSetting);
             navigationController.popViewController();
         }
 
