@@ -44,15 +44,12 @@ namespace Runner.UI
 
         [HideInInspector]
         public bool StopUpdate = false;
-        private float startTime;
 
         private void OnEnable()
         {
             // Unity clamps colour components to 0..1 for display, so an alpha of 255 acts as fully
             // opaque.
             BgBtn.defaultColor = new Color(0f, 0f, 0f, 255f);
-            // startTime is assigned here but not read in this class.
-            startTime = Time.timeSinceLevelLoad + durationTime;
             timeProgressSprite.fillAmount = 1f;
             SoundsManager.StopAllSounds();
             StartCoroutine(HeartBeatCorutinue());
