@@ -86,12 +86,12 @@ namespace Runner.UI
         /// true shows the ad variant of the free button (child 1) and false the invite variant
         /// (child 0). RespawnType then selects the branch in OnBtnNoClick.
         /// </summary>
-        void SetActiveRespwanButton(bool who)
+        void SetActiveRespwanButton(bool showAd)
         {
-            saveMeView.btnNo.transform.GetChild(0).gameObject.SetActive(!who);
-            saveMeView.btnNo.transform.GetChild(1).gameObject.SetActive(who);
+            saveMeView.btnNo.transform.GetChild(0).gameObject.SetActive(!showAd);
+            saveMeView.btnNo.transform.GetChild(1).gameObject.SetActive(showAd);
                   
-            if(who) RespawnType = "Ad";
+            if(showAd) RespawnType = "Ad";
             else {
                 RespawnType = "Invite";
            }
@@ -319,21 +319,21 @@ namespace Runner.UI
         /// </summary>
         private List<UserInfo> CheckFriendsForInvite()
         {
-            var dd = new List<UserInfo>();  
+            var friendsToInvite = new List<UserInfo>();  
             if(!FB.IsLoggedIn)
-                return dd;
+                return friendsToInvite;
 
             List<UserInfo> listOfInvitatebleFriends = SocialNetworkingManager.GetOnlyInvitableFriends();
-            List<InvitableFriendsList>  befinvitedbase = DbHelper.Connection.Table<InvitableFriendsList>().ToList();
-            if(befinvitedbase.Count == 0)
-                dd.AddRange(listOfInvitatebleFriends);
+            List<InvitableFriendsList>  invitedBefore = DbHelper.Connection.Table<InvitableFriendsList>().ToList();
+            if(invitedBefore.Count == 0)
+                friendsToInvite.AddRange(listOfInvitatebleFriends);
             else
             {
-                List<string> notAllowForInviteFriends = befinvitedbase.Where(x=>!TimeDifference(x.Value)).Select(x=>x.Key).ToList();
-                dd = listOfInvitatebleFriends.Where(x=>!notAllowForInviteFriends.Contains(GetHash(x))).ToList();
+                List<string> notAllowForInviteFriends = invitedBefore.Where(x=>!TimeDifference(x.Value)).Select(x=>x.Key).ToList();
+                friendsToInvite = listOfInvitatebleFriends.Where(x=>!notAllowForInviteFriends.Contains(GetHash(x))).ToList();
             }
 
-            return dd;
+            return friendsToInvite;
 
         }
         private bool IsRespawnForInviteAvaible()
