@@ -53,9 +53,9 @@ namespace Runner.UI
             _currentSale = Settings.activeSale.Sale;
             // More than 24 hours left shows whole days; otherwise a per-second countdown runs.
             // Days truncates, so 47 hours shows "1 day left".
-            var t = (_currentSale.EndTime - DateTime.Now).TotalHours;
+            var hoursLeft = (_currentSale.EndTime - DateTime.Now).TotalHours;
             var day = (_currentSale.EndTime - DateTime.Now).Days;
-            if (t > 24)
+            if (hoursLeft > 24)
             {
                 _salePopUpView.Timer.text = day + (day > 1 ? " days " : " day ") +"left";
             }
@@ -129,11 +129,11 @@ namespace Runner.UI
         {
             // A fresh TweenScale is added on every close click to shrink the preview over 0.45 s
             // alongside the popup tweens.
-            var actSkin = _activeObject.AddComponent<TweenScale>();
-            actSkin.from = _activeObject.transform.localScale;
-            actSkin.to = new Vector3(0.0f, 0.0f, 0.0f);
-            actSkin.duration = 0.45f;
-            actSkin.PlayForward();
+            var shrinkTween = _activeObject.AddComponent<TweenScale>();
+            shrinkTween.from = _activeObject.transform.localScale;
+            shrinkTween.to = new Vector3(0.0f, 0.0f, 0.0f);
+            shrinkTween.duration = 0.45f;
+            shrinkTween.PlayForward();
             SoundsManager.PlaySoundButtonClick();
             Close();
         }

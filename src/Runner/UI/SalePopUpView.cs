@@ -37,14 +37,14 @@ namespace Runner.UI
         {
             while (true)
             {
-                var temp = Settings.activeSale.Sale.EndTime - System.DateTime.Now;
+                var timeLeft = Settings.activeSale.Sale.EndTime - System.DateTime.Now;
                 // Hours is the hours component, so this format is only correct below 24 hours,
                 // which is when InitSale starts it. Example: 5 h 7 min 3 s shows "5:07:03".
-                Timer.text = temp > System.TimeSpan.Zero
+                Timer.text = timeLeft > System.TimeSpan.Zero
                                  ? string.Format("{0}:{1}:{2}",
-                                                 temp.Hours,
-                                                 temp.Minutes < 10 ? "0" + temp.Minutes : temp.Minutes.ToString (),
-                                                 temp.Seconds < 10 ? "0" + temp.Seconds : temp.Seconds.ToString ())
+                                                 timeLeft.Hours,
+                                                 timeLeft.Minutes < 10 ? "0" + timeLeft.Minutes : timeLeft.Minutes.ToString (),
+                                                 timeLeft.Seconds < 10 ? "0" + timeLeft.Seconds : timeLeft.Seconds.ToString ())
                                  : "End!";
 
                 yield return new WaitForSeconds(1.0f);
