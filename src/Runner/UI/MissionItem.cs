@@ -80,12 +80,12 @@ namespace Runner.UI
             if (!isFilled)
             {
                 background.SetActive(true);
-                InsertSpace(indexAttentionMark ,"[caeaea]");
+                WrapCharInColor(indexAttentionMark ,"[caeaea]");
             }
             else
             {
                 background.SetActive(false);
-                InsertSpace(indexAttentionMark ,"[e9f6f6]");
+                WrapCharInColor(indexAttentionMark ,"[e9f6f6]");
             }
         }
 
@@ -95,7 +95,7 @@ namespace Runner.UI
         /// fills 5–12, the backtick moves to 13, and "[-]" goes in at 14. A colour tag of another
         /// length would wrap the wrong span.
         /// </summary>
-        private void InsertSpace(int pos, string color)
+        private void WrapCharInColor(int pos, string color)
         {
             // -1 is what IndexOf returns when the description has no backtick; the text is then
             // left untouched.
