@@ -8,32 +8,32 @@ namespace Runner.UI
     /// </summary>
     public class MagicBoxPopUpController : ViewControllerBase
     {
-        MagicBoxPopUpView magicBoxView;
+        MagicBoxPopUpView magicBoxPopUpView;
         WhatUserWant BoxWish;
 
         public MagicBoxPopUpController(UIRoot uiRoot)
         {
             m_uiRoot = uiRoot;
 			viewObject = NGUITools.AddChild(m_uiRoot.gameObject, GUIManager.sharedInstance.MagicBoxPopUp);
-			magicBoxView = viewObject.GetComponent<MagicBoxPopUpView>();
+			magicBoxPopUpView = viewObject.GetComponent<MagicBoxPopUpView>();
 			// Touch input is re-enabled through this callback each time the scale tween finishes.
-			magicBoxView.tw_scale.AddOnFinished (() => {
+			magicBoxPopUpView.tw_scale.AddOnFinished (() => {
 					GameInputManager.TurnOffTouch(false);
 				});
         }
 
         public void Close()
         {
-            magicBoxView.tw_scale.AddOnFinished(() =>
+            magicBoxPopUpView.tw_scale.AddOnFinished(() =>
             {
                 // Callbacks are cleared before popping so the pop-up is not popped again on a
                 // later tween finish.
-                magicBoxView.tw_scale.onFinished.Clear();
+                magicBoxPopUpView.tw_scale.onFinished.Clear();
                 viewWillBackAction();
             });
-            magicBoxView.tw_alpha.PlayReverse();
-            magicBoxView.tw_scale.PlayReverse();
-            magicBoxView.tw_bg_alpha.PlayReverse();
+            magicBoxPopUpView.tw_alpha.PlayReverse();
+            magicBoxPopUpView.tw_scale.PlayReverse();
+            magicBoxPopUpView.tw_bg_alpha.PlayReverse();
         }
 
         public override void viewWillBackAction()
@@ -47,21 +47,21 @@ namespace Runner.UI
         public override void viewWillAppear()
         {
             base.viewWillAppear();
-            UIEventListener.Get(magicBoxView.btnCoins.gameObject).onClick += onBtnCoinsClick;
+            UIEventListener.Get(magicBoxPopUpView.btnCoins.gameObject).onClick += onBtnCoinsClick;
 
             // Without an ad the video button is disabled, its collider is turned off and its
             // content is hidden, so it cannot be tapped.
             if (AdsManager.AdAvailable(Network.Place.MagicBox))
             {
-                UIEventListener.Get(magicBoxView.btnVideo.gameObject).onClick += onBtnVideoClick;
+                UIEventListener.Get(magicBoxPopUpView.btnVideo.gameObject).onClick += onBtnVideoClick;
             }
             else
             {
-                magicBoxView.btnVideo.state = UIButtonColor.State.Disabled;
-                magicBoxView.btnVideo.collider.enabled = false;
-                magicBoxView.VideoBtnContent.SetActive(false);
+                magicBoxPopUpView.btnVideo.state = UIButtonColor.State.Disabled;
+                magicBoxPopUpView.btnVideo.collider.enabled = false;
+                magicBoxPopUpView.VideoBtnContent.SetActive(false);
             }
-            UIEventListener.Get(magicBoxView.btnClose.gameObject).onClick += onBtnCloseClick;
+            UIEventListener.Get(magicBoxPopUpView.btnClose.gameObject).onClick += onBtnCloseClick;
 			var boxBonus = Settings.settings.coinsPurchaseSettings.PreStartBonuses.Find(x => x.Name == Bonus.TypeOfBonus.MagicBox.ToString());
 			
 			// A nonzero coin cost takes priority; only a zero coin cost switches the price to
@@ -71,16 +71,16 @@ namespace Runner.UI
 				// Type is left at its default here, which Buy treats as coins because it is not
 				// WRENCHES.
 				BoxWish = new WhatUserWant{ Count = boxBonus.CostInCoins };
-				magicBoxView.CoinsLabel.text = BoxWish.Count.ToString();
-				magicBoxView.CoinsSprite.gameObject.SetActive(true);
-				magicBoxView.WrenchSprite.gameObject.SetActive(false);
+				magicBoxPopUpView.CoinsLabel.text = BoxWish.Count.ToString();
+				magicBoxPopUpView.CoinsSprite.gameObject.SetActive(true);
+				magicBoxPopUpView.WrenchSprite.gameObject.SetActive(false);
 			}
 			else
 			{
 				BoxWish = new WhatUserWant{ Count = boxBonus.CostInKeys, Type = Bonus.TypeOfCurrency.WRENCHES };
-				magicBoxView.CoinsLabel.text = BoxWish.Count.ToString();
-				magicBoxView.CoinsSprite.gameObject.SetActive(false);
-				magicBoxView.WrenchSprite.gameObject.SetActive(true);
+				magicBoxPopUpView.CoinsLabel.text = BoxWish.Count.ToString();
+				magicBoxPopUpView.CoinsSprite.gameObject.SetActive(false);
+				magicBoxPopUpView.WrenchSprite.gameObject.SetActive(true);
 			}
         }
         
@@ -105,9 +105,9 @@ namespace Runner.UI
         public override void viewWillDisAppear()
         {
             base.viewWillDisAppear();
-            UIEventListener.Get(magicBoxView.btnCoins.gameObject).onClick -= onBtnCoinsClick;
-            UIEventListener.Get(magicBoxView.btnVideo.gameObject).onClick -= onBtnVideoClick;
-            UIEventListener.Get(magicBoxView.btnClose.gameObject).onClick -= onBtnCloseClick;
+            UIEventListener.Get(magicBoxPopUpView.btnCoins.gameObject).onClick -= onBtnCoinsClick;
+            UIEventListener.Get(magicBoxPopUpView.btnVideo.gameObject).onClick -= onBtnVideoClick;
+            UIEventListener.Get(magicBoxPopUpView.btnClose.gameObject).onClick -= onBtnCloseClick;
 
         }
 
