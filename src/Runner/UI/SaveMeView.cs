@@ -44,15 +44,12 @@ namespace Runner.UI
 
         [HideInInspector]
         public bool StopUpdate = false;
-        private float startTime;
 
         private void OnEnable()
         {
             // Unity clamps colour components to 0..1 for display, so an alpha of 255 acts as fully
             // opaque.
             BgBtn.defaultColor = new Color(0f, 0f, 0f, 255f);
-            // startTime is assigned here but not read in this class.
-            startTime = Time.timeSinceLevelLoad + durationTime;
             timeProgressSprite.fillAmount = 1f;
             SoundsManager.StopAllSounds();
             StartCoroutine(HeartBeatCorutinue());
@@ -125,9 +122,7 @@ namespace Runner.UI
 
         IEnumerator RadialProgress()
         {
-            Stopwatch stopWatch = new Stopwatch();
-            stopWatch.Start();
-            string timerValue = string.Empty;
+            string timerValue;
 
             while (Progress > 0f)
             {
@@ -162,12 +157,6 @@ namespace Runner.UI
                 }
                 yield return 0;
             }
-            stopWatch.Stop();
-            TimeSpan ts = stopWatch.Elapsed;
-            string elapsedTime = String.Format("{0:00}:{1:00}:{2:00}.{3:00}",
-                ts.Hours, ts.Minutes, ts.Seconds,
-                ts.Milliseconds / 10);
-          
             // When the bar runs out any active popup is popped before the save is cancelled.
             if (GUIManager.activePopUp != null)
             {
@@ -237,16 +226,7 @@ namespace Runner.UI
 
         public void SaveCriticalPrefs()
         {
-            Stopwatch stopWatch = new Stopwatch();
-            stopWatch.Start();
-
             DbHelper.SaveInDb();
-            
-            stopWatch.Stop();
-            TimeSpan ts = stopWatch.Elapsed;
-            string elapsedTime = String.Format("{0:00}:{1:00}:{2:00}.{3:00}",
-                                               ts.Hours, ts.Minutes, ts.Seconds,
-                                               ts.Milliseconds / 10);
         }
     }
 }
